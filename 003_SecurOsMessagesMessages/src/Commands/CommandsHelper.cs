@@ -10,45 +10,45 @@ namespace SecurOs.Messages.Messages.Commands
 	public static class CommandsHelper
 	{
 		/// <summary>
-		/// The name is parsed against MessageCommands, not CommandsType. Parsing is case-sensitive,
+		/// The name is parsed against CommandsType. Parsing is case-sensitive,
 		/// and an unknown or null name throws from Enum.Parse before the switch runs.
 		/// </summary>
 		public static object GetOutputCommand(string commandName, CommandParamsDictionary<string, object> commandParams)
 		{
 			// Enum.Parse also accepts a numeric string, which is mapped to a member by value.
-			switch ((MessageCommands)Enum.Parse(typeof(MessageCommands), commandName))
+			switch ((CommandsType)Enum.Parse(typeof(CommandsType), commandName))
 			{
-				case MessageCommands.RegistratorInfo:
+				case CommandsType.RegistratorInfo:
 					return new RegistratorInfoCommand(commandParams);
-				case MessageCommands.MoutionDetect:
+				case CommandsType.MoutionDetect:
 					return new MoutionDetectCommand(commandParams);
-				case MessageCommands.CameraConnectionInfo:
+				case CommandsType.CameraConnectionInfo:
 					return new CameraConnectionInfoCommand(commandParams);
-				case MessageCommands.ServerDateTime:
+				case CommandsType.ServerDateTime:
 					return new ServerDateTimeCommand(commandParams);
-				case MessageCommands.ResponseCommand:
+				case CommandsType.ResponseCommand:
 					return new ResponseCommand(commandParams);
-				case MessageCommands.LiveWindowCloseInfo:
+				case CommandsType.LiveWindowCloseInfo:
 					return new LiveWindowCloseInfoCommand(commandParams);
-				case MessageCommands.ArchiveWindowCloseInfo:
+				case CommandsType.ArchiveWindowCloseInfo:
 					return new ArchiveWindowCloseInfoCommand(commandParams);
-				case MessageCommands.AlarmWindowCloseInfo:
+				case CommandsType.AlarmWindowCloseInfo:
 					return new AlarmWindowCloseInfoCommand(commandParams);
-				case MessageCommands.CoordinatesLiveWindow:
+				case CommandsType.CoordinatesLiveWindow:
 					return new CoordinatesLiveWindowCommand(commandParams);
-				case MessageCommands.SetPolyscreenSettings:
+				case CommandsType.SetPolyscreenSettings:
 					return new SetPolyscreenSettingsCommand(commandParams);
-				case MessageCommands.QueryRestartVideo:
+				case CommandsType.QueryRestartVideo:
 					return new QueryRestartVideoCommand(commandParams);
-				case MessageCommands.QueryRestartArchiveVideo:
+				case CommandsType.QueryRestartArchiveVideo:
 					return new QueryRestartArchiveVideoCommand(commandParams);
-				case MessageCommands.RegistratorConnectionState:
+				case CommandsType.RegistratorConnectionState:
 					return new RegistratorStateCommand(commandParams);
-				case MessageCommands.AnalyticDetector:
+				case CommandsType.AnalyticDetector:
 					return new AnalyticDetectorCommand(commandParams);
-				case MessageCommands.GetArchiveIntervals:
+				case CommandsType.GetArchiveIntervals:
 					return new GetArchiveIntervalsCommand(commandParams);
-				case MessageCommands.PlayArchiveVideo:
+				case CommandsType.PlayArchiveVideo:
 					return new PlayArchiveCommand(commandParams);
 			}
 			// Reached for names that parse but have no case above.

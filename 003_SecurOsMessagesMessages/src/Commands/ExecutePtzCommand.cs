@@ -1,3 +1,4 @@
+using SecurOsModels;
 namespace SecurOs.Messages.Messages.Commands
 {
     /// <summary>

@@ -3,7 +3,7 @@ namespace SecurOs.Messages.Messages.Commands
     /// <summary>
     /// входящая команда 
     /// </summary>
-    public abstract class InputCommandBase : CommandBase
+    public abstract partial class InputCommandBase : CommandBase
     {
         /// <summary>
         /// Get-only. Every input command here computes it from itself through CommandsHelper.

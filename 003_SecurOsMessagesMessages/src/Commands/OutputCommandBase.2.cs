@@ -4,9 +4,8 @@ namespace SecurOs.Messages.Messages.Commands
 	/// <summary>
 	/// Base for outgoing commands. Its metadata is read from CommandParams on each access.
 	/// </summary>
-	public abstract class OutputCommandBase : CommandBase
+	public abstract partial class OutputCommandBase : CommandBase
 	{
-		public abstract CommandParamsDictionary<string, object> CommandParams { get; protected set; }
 		public DriverType Driver
 		{
 			get

@@ -5,7 +5,7 @@ namespace SecurOs.Messages.Messages.Commands
     /// <summary>
     /// Илходящая команда из драйвера 
     /// </summary>
-    public abstract class OutputCommandBase : CommandBase
+    public abstract partial class OutputCommandBase : CommandBase
     {
         /// <summary>
         /// Settable by derived classes, since output commands are built from received parameters.

@@ -202,8 +202,8 @@ namespace SecurOs.Messages.Messages.Commands
 		/// </summary>
 		RestartArchiveVideo,
 		/// <summary>
-		/// The factory in CommandsHelper switches on MessageCommands, so adding a member here does
-		/// not by itself make it constructible.
+		/// The factory in CommandsHelper switches on these members; one without a case there is
+		/// not constructible from the wire.
 		/// </summary>
 		QueryRestartVideo,
 		QueryRestartArchiveVideo,
@@ -214,7 +214,32 @@ namespace SecurOs.Messages.Messages.Commands
 		CloseAllDriverWindows,
 		ExecutePtzCommand,
 		ClosePtzSession,
-		SetSignalLostMsg
+		SetSignalLostMsg,
+		LiveMode
+	}
+
+	/// <summary>
+	/// Тип сообщения: команда или ответ на неё
+	/// </summary>
+	public enum MsgTypeAnswer
+	{
+		/// <summary>
+		/// Обычная команда
+		/// </summary>
+		IsCommand,
+		/// <summary>
+		/// Команда, на которую ждут ответ
+		/// </summary>
+		IsAnswer
+	}
+
+	/// <summary>
+	/// Тип видеопотока
+	/// </summary>
+	public enum StreamType
+	{
+		Live,
+		Archive
 	}
 
 	/// <summary>
