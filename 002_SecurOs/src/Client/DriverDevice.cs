@@ -224,7 +224,7 @@ namespace SecurOs.Client
                     var archiveIntervalsList = new List<ArchiveInterval>();
                     // An offline server still gets a reply, with an empty list, so the console is
                     // never left waiting.
-                    if (dvr.State == RegistratorState.Online)
+                    if (dvr.State == RegistratorState.RegistratedWork)
                     {
                         // The request is cut to midnight of its start day, so intervals run from
                         // that day's start until now, for example a 14:30 start still queries from

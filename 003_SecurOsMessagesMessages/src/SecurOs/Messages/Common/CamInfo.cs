@@ -1,4 +1,5 @@
 using System;
+using SecurOsModels;
 
 namespace SecurOs.Messages.Common
 {
@@ -28,6 +29,14 @@ namespace SecurOs.Messages.Common
 		/// Камера поддерживает PTZ
 		/// </summary>
 		public bool IsPtz { get; set; }
+		/// <summary>
+		/// Состояние камеры на сервере записи
+		/// </summary>
+		public CameraState State { get; set; }
+		/// <summary>
+		/// Идентификатор телеметрии камеры
+		/// </summary>
+		public string TelemetryId { get; set; }
 
 		/// <summary>
 		/// Default: empty name and input 0, with Connected, Enabled and IsPtz all false.
