@@ -1,4 +1,3 @@
-using SecurOsGuiHost.Config.Tree;
 using SecurOsModels;
 using SecurOsModels.ConfigModels;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using SecurOsGuiHost.Config.Tree;
 using SecurOsModels;
 using SecurOsModels.ConfigModels;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SecurOsGuiHost.Config.Tree;
 using SecurOsModels;
 using SecurOsModels.ConfigModels;
 using SecurOsGuiHost;
@@ -47,7 +46,7 @@ namespace SecurOsGuiHost.Config.Models
 
         public DvrConnectionInfo GetDvrInfo()
         {
-            return Sdk.GetRegistratorInfo(this);
+            return Sdk.GetRegistratorInfo(this, System.Threading.CancellationToken.None);
         }
 
         /// <summary>

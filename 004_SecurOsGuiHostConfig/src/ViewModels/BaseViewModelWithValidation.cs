@@ -1,4 +1,3 @@
-using SecurOsGuiHost.Config.Persistence;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -61,21 +61,24 @@ namespace SecurOsModels.ConfigModels
         public override InternalDevType GetInternalType() => InternalDevType.Registrator;
     }
 
+    /// <summary>
+    /// Камера; новая получает те же значения, что и драйвер для незаданных настроек
+    /// </summary>
     public class CameraInfoModel : DeviceInfoModel
     {
         public int Input { get; set; }
-        public bool AlarmEnabled { get; set; }
+        public bool AlarmEnabled { get; set; } = true;
         public bool AnalyticEnabled { get; set; }
         public bool TokenRecognitionEnabled { get; set; }
         public bool FullSpeedRecognizerType { get; set; }
-        public bool ApporoachIsEntrance { get; set; }
+        public bool ApporoachIsEntrance { get; set; } = true;
         public bool EntranceIsForbiddenDirection { get; set; }
         public bool DepartureIsForbiddenDirection { get; set; }
-        public bool UseInternalClasification { get; set; }
+        public bool UseInternalClasification { get; set; } = true;
         public bool SaveEventImage { get; set; }
-        public bool CompressEventImage { get; set; }
-        public int CompressImageQuality { get; set; }
-        public int ArchiveRecordTime { get; set; }
+        public bool CompressEventImage { get; set; } = true;
+        public int CompressImageQuality { get; set; } = 50;
+        public int ArchiveRecordTime { get; set; } = 10;
         public int PreArchiveRecordTime { get; set; }
         public List<LicenseInfoModel> Nested { get; set; } = new List<LicenseInfoModel>();
 
