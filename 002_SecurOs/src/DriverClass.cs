@@ -1,6 +1,5 @@
 using Fors.Bastion.Com;
 using SecurOs.Common;
-using SecurOs.Messenger;
 using System;
 using System.IO;
 using System.Linq;

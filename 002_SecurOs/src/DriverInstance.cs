@@ -1,7 +1,5 @@
 using ESProm.Bastion.IKDv2;
-using SecurOs.Commands;
 using SecurOs.Common;
-using SecurOs.Constants;
 using System;
 using ESProm.Addons.NDebug.Common;
 using Fors.Bastion.Com;
@@ -86,7 +84,7 @@ namespace SecurOs
                             switch (aActionCode)
                             {
                                 //показать страницу подключения к серверу видеоаналитики
-                                case (int) UserActionCode.ShowWebPage:
+                                case (int) DvrActionCode.UserAction:
                                     _intDrvClass.UserActionExecute(aDevice, int.Parse(AParamValue));
                                     break;
                             }
@@ -112,33 +110,33 @@ namespace SecurOs
                 return;
             switch (aActionCode)
             {
-                case (int) CameraActionCode.ShowVideo:
+                case (int) CamActionCode.SelectCam:
                     var ibcore = OwnerClass.Core as IBCore;
                     if (!ibcore.AppEnviron.HaveModalForm && !ibcore.AppEnviron.AppMinimized && cameraLicense)
                         _intDrvClass.ShowVideo(aDevice, isReaction);
                     break;
                 //запускаем воспроизведение видеопотока с камеры в течении определённого времени в канале {p0}
-                case (int) CameraActionCode.PlayArchive:
+                case (int) CamActionCode.ShowArchive:
                     // A null parameter means the current time; otherwise the text must match
                     // "d.MM.yyyy H:m:s".
                     var dtVal = paramValue == null ? DateTime.Now : _intDrvClass.DateTimeFromString(paramValue, "d.MM.yyyy H:m:s");
                     _intDrvClass.PlayArchive(aDevice, dtVal);
                     break;
-                case (int) CameraActionCode.ShowPTZ:
+                case (int) CamActionCode.ShowPtz:
                     _intDrvClass.ShowPtz(aDevice);
                     break;
-                case (int) CameraActionCode.NavigateTo:
+                case (int) CamActionCode.CallPtz:
                     // paramValue must parse as an integer.
                     _intDrvClass.CallPtz(aDevice, int.Parse(paramValue), 60);
                     break;
                 //фиксируем отрезок видео с камеры в течении определённого времени в архиве в канале {p0}
-                case (int)CameraActionCode.RecordFragment:
+                case (int)CamActionCode.RecordFragment:
                     _intDrvClass.RecordFragment(aDevice);
                     break;
-                case (int) CameraActionCode.StartRecord:
+                case (int) CamActionCode.StartRecord:
                     _intDrvClass.StartRecord(aDevice);
                     break;
-                case (int) CameraActionCode.StopRecord:
+                case (int) CamActionCode.StopRecord:
                     _intDrvClass.StopRecord(aDevice);
                     break;
             }
@@ -156,7 +154,7 @@ namespace SecurOs
                 case (int) DriverActionCode.CloseAll:
                     _intDrvClass.CloseAll();
                     break;
-                case (int) DriverActionCode.DvrPlayArchive:
+                case (int) DriverActionCode.PlayArchive:
                     _intDrvClass.PlayArchive(paramValue);
                     break;
             }

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SecurOs.Common.ExtentionMethods;
 using SecurOs.Models;
-using ESProm.Bastion.Devices;
-using ESProm.Bastion.Devices.DevicesCollections;
 using ESProm.Bastion.IKDv2;
 using ESProm.Bastion.IKDv2.Devices;
-using ESProm.NDebugCommon;
 using Fors.Bastion.Com;
 
 namespace SecurOs

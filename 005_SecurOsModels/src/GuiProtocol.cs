@@ -38,7 +38,7 @@ namespace SecurOsModels
         public PackageType Type { get; set; }
         public Message Msg { get; set; }
         public int HostMsgId { get; set; }
-        public int Ack { get; set; }
+        public long Ack { get; set; }
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using SecurOs.Client;
 using SecurOs.Common;
 using SecurOs.Contracts;
+using SecurOs.Messages.Common;
 using SecurOs.Messages;
 using SecurOs.Messages.Messages.Commands;
 using SecurOs.Models;

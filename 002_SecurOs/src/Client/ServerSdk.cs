@@ -6,6 +6,7 @@ using System.Net;
 using Newtonsoft.Json;
 using SecurOs.Common;
 using SecurOs.Contracts;
+using SecurOs.Messages.Common;
 using SecurOsModels;
 
 namespace SecurOs.Client
@@ -43,7 +44,7 @@ namespace SecurOs.Client
 
         }
 
-        public static void CheckSocket(string host, int socketPort, int timeoutSec)
+        public static void CheckSocket(string host, int socketPort, int timeoutSec = 5)
         {
             var s = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
             // IPAddress.Parse accepts only a literal IP, so a host name throws here before any
@@ -148,7 +149,7 @@ namespace SecurOs.Client
 
         public static bool SubscribeEvent(string host, int port,
                         string login, string password,
-                        SubscribeEventRequest subscribe)
+                        SubscribeBody subscribe)
         {
             string res = WebApi.PostJsonData(
                 $@"http://{host}:{port}/api/v1/events/subscriptions",

@@ -19,7 +19,7 @@ namespace SecurOs.Common
         /// Maps a server state name to a camera state; any unknown or null name yields Undefined
         /// rather than throwing.
         /// </summary>
-        public static CameraState ParseCamState(string stateId)
+        public static CameraState ParseCamState(this string stateId)
         {
             switch (stateId)
             {
@@ -40,7 +40,7 @@ namespace SecurOs.Common
         /// Speed is divided by 10 and clamped to 1..10, e.g. 55 gives 5, 5 gives 1 and 250 gives
         /// 10; positive pan is right, positive tilt is up.
         /// </summary>
-        public static PtzVector ParsePtzCmd(PtzCommand cmd, int speed)
+        public static PtzVector ParsePtzCmd(this PtzCommand cmd, int speed)
         {
             int realSpeed = NormalizeBound(speed / 10, 1, 10);
 
@@ -79,7 +79,7 @@ namespace SecurOs.Common
         /// Throws on an unknown type, so callers must catch it or pre-filter unsupported analytics
         /// names.
         /// </summary>
-        public static AnalyticEventType ParseEventType(string type)
+        public static AnalyticEventType ParseEventType(this string type)
         {
             switch (type)
             {
@@ -129,7 +129,7 @@ namespace SecurOs.Common
         /// Alarmed and AlarmDetached count as connected; every other state, including unknown ones,
         /// counts as not connected.
         /// </summary>
-        public static bool IsConnected(CameraState state)
+        public static bool IsConnected(this CameraState state)
         {
             switch (state)
             {
@@ -155,7 +155,7 @@ namespace SecurOs.Common
             NDebugCommon.LogEvent(LogEventType.Error, DriverConst.DriverName, message);
         }
 
-        public static void SendDebugMessage(string message, NDebugColor color = NDebugColor.Yellow)
+        public static void SendDebugMessage(this string message, NDebugColor color = NDebugColor.Yellow)
         {
             NDebugCommon.OutputDebugEvent(color, Environment.UserName + ": " + message, DriverConst.DriverName);
         }
@@ -217,7 +217,7 @@ namespace SecurOs.Common
         /// <summary>
         /// Clamps value into [min, max]; assumes min is not greater than max.
         /// </summary>
-        public static int NormalizeBound(int value, int min, int max)
+        public static int NormalizeBound(this int value, int min, int max)
         {
             return value < min ? (min) : (value > max ? max : value);
         }
@@ -242,6 +242,31 @@ namespace SecurOs.Common
 
             msg = StreamToText(stream);
             return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(msg);
+        }
+
+        /// <summary>
+        /// JSON-представление объекта (контракты сокета сервера)
+        /// </summary>
+        public static string ToJsonString(this object value) => JsonConvert.SerializeObject(value);
+
+        /// <summary>
+        /// JSON-представление объекта в UTF-8 для отправки в WebSocket
+        /// </summary>
+        public static ArraySegment<byte> ToArraySegment(this object value) =>
+            new ArraySegment<byte>(System.Text.Encoding.UTF8.GetBytes(value.ToJsonString()));
+
+        /// <summary>
+        /// Подключение сокета, которое ждёт не дольше timeout
+        /// </summary>
+        public static void Connect(this System.Net.Sockets.Socket socket, System.Net.EndPoint endPoint, TimeSpan timeout)
+        {
+            var result = socket.BeginConnect(endPoint, null, null);
+            if (!result.AsyncWaitHandle.WaitOne(timeout))
+            {
+                socket.Close();
+                throw new TimeoutException("Истекло время подключения к " + endPoint);
+            }
+            socket.EndConnect(result);
         }
 
         public static string StreamToText(Stream stream)

@@ -4,12 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using ESProm.Bastion.IKDv2;
-using ESProm.Bastion.IKDv2.Component;
-using ESProm.Bastion.IKDv2.Component.Video;
 using Fors.Bastion.Com;
 using Newtonsoft.Json;
 using SecurOs.Client;
 using SecurOs.Common;
+using SecurOs.Messages.Common;
 using SecurOsModels;
 using SecurOsModels.ConfigModels;
 

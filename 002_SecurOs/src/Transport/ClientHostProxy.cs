@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using SecurOs.Common;
 using SecurOs.Messages.Messages;
 using SecurOs.Messages.Messages.Commands;
-using SecurOsModels.Info;
 
 namespace SecurOs.Transport
 {
@@ -124,6 +123,9 @@ namespace SecurOs.Transport
         /// anything is waiting for it. Returns null when sending fails or the wait is cancelled.
         /// Throws TimeoutException when no reply comes within the timeout.
         /// </summary>
+        public T SendCommandSync<T>(InputCommandBase sendCmd, CancellationToken token = default, int timeout = WaitTime)
+            where T : OutputCommandBase => SendCommandSync(sendCmd, token, timeout) as T;
+
         public OutputCommandBase SendCommandSync(InputCommandBase sendCmd, CancellationToken token = default,
             int timeout = WaitTime)
         {
