@@ -51,7 +51,7 @@ namespace SecurOs
         {
             try
             {
-                Registry.ClassesRoot.DeleteSubKey("CLSID\\" + t.GUID.ToString("B") + "\\Implemented Categories");
+                Registry.ClassesRoot.DeleteSubKeyTree("CLSID\\" + t.GUID.ToString("B") + "\\Implemented Categories");
             }
             catch
             {
