@@ -124,7 +124,7 @@ namespace SecurOs.Tests
         }
 
         [Fact]
-        public void CloseAllForgetsWindowsAndPlayArchiveSkipsABadDevice()
+        public void CloseAllForgetsWindowsPlayArchiveSkipsABadDeviceAndReloadReadsTheCore()
         {
             using (var host = new DriverTestHost(true, file => DriverTestHost.Find(file, 2).Active = false))
             {
@@ -135,6 +135,10 @@ namespace SecurOs.Tests
 
                 driver.PlayArchive("<archive time=\"5.03.2021 7:04:09\"><devices><dev sdn=\"x\"/><dev sdn=\"3\"/></devices></archive>");
                 Assert.Throws<FormatException>(() => driver.PlayArchive("<archive time=\"yesterday\"><devices/></archive>"));
+
+                DriverTestHost.Find(host.Core.File, 3).Name = "Въезд";
+                driver.ReloadDevices();
+                Assert.Equal("Въезд", driver.GetDeviceBySdn(3).Name);
                 driver.Done();
             }
         }
