@@ -59,6 +59,29 @@ namespace SecurOs.Tests
         }
 
         [Fact]
+        public void ServerCheckFindsCamerasAndAClosedSocketIsAConnectError()
+        {
+            using (var server = new VideoServerProcess())
+            using (var pipe = new NamedPipeServerStream("GUI.SecurOsPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+            using (var host = new DriverTestHost(false, file => DriverTestHost.Find(file, 2).Active = false))
+            {
+                var connected = pipe.WaitForConnectionAsync();
+                host.StartWorkstation();
+                Assert.True(connected.Wait(TimeSpan.FromSeconds(20)));
+                var request = new RegistratorInfo { HostName = "127.0.0.1", Port = server.ApiPort, SocketPort = server.SocketPort, Login = "admin", Password = "admin", Sdn = 2 };
+
+                var found = JsonConvert.DeserializeObject<RegistratorInfo>(Call(pipe, 1, GuiMessageType.GetServer, request).Msg.Data);
+                Assert.Equal(RegistratorState.Connected, found.State);
+                Assert.Equal(new[] { (1, "Камера 1", true), (2, "Камера 2", false) }, found.AvailableCams.Select(x => (x.Input, x.Name, x.Connected)));
+
+                request.SocketPort = VideoServerProcess.FreePort();
+                var refused = JsonConvert.DeserializeObject<RegistratorInfo>(Call(pipe, 2, GuiMessageType.GetServer, request).Msg.Data);
+                Assert.Equal(RegistratorState.ServerConnectError, refused.State);
+                Assert.False(refused.Connected);
+            }
+        }
+
+        [Fact]
         public void ConfigurationIsSentEditedAndSavedBackAndPtzIsAnswered()
         {
             using (var pipe = new NamedPipeServerStream("GUI.SecurOsPipe", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))

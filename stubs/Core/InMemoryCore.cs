@@ -88,6 +88,7 @@ namespace Fors.Bastion.Com
             {
                 if (_state != value) _core.Print($"icon sdn={SDN} state={value}");
                 _state = value;
+                lock (_core.IconSets) _core.IconSets.Add(Tuple.Create(SDN, value));
             }
         }
         public object SpecificParams { get; }
@@ -158,6 +159,8 @@ namespace Fors.Bastion.Com
         public TextWriter Output { get; set; } = Console.Out;
         public List<MsgRecord> Events { get; } = new List<MsgRecord>();
         public Dictionary<uint, List<uint>> LicenseLists { get; } = new Dictionary<uint, List<uint>>();
+        public List<Tuple<int, int>> IconSets { get; } = new List<Tuple<int, int>>();
+        public List<string> CarRequests { get; } = new List<string>();
 
         public InMemoryCore(string deviceFilePath, bool driverHost)
         {
@@ -279,6 +282,8 @@ namespace Fors.Bastion.Com
         public XDocument GetPersonInfoEx(XDocument aRequest)
         {
             var number = aRequest.Root?.Element("params")?.Attribute("carNum")?.Value ?? string.Empty;
+            lock (_lock) CarRequests.Add(number);
+            Print("car status request " + number);
             if (!File.CarStatuses.TryGetValue(number, out var status))
                 return new XDocument(new XElement("request_result", new XAttribute("status", "0")));
             return new XDocument(new XElement("request_result", new XAttribute("status", "1"),
