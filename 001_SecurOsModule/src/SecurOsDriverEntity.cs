@@ -7,7 +7,6 @@ using Universal.BaseTypes.Enums;
 using Universal.Common;
 using Universal.Common.Base;
 using Universal.Common.ChannelScreens;
-using Universal.Common.Utils;
 
 
 namespace SecurOs.Module

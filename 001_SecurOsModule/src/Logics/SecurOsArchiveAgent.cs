@@ -3,7 +3,6 @@ using Universal.BaseTypes.Common;
 using Universal.BaseTypes.Enums;
 using Universal.Common;
 using Universal.Common.ChannelScreens;
-using Universal.Common.Utils;
 
 namespace SecurOs.Module.Logics
 {
