@@ -19,6 +19,8 @@ namespace SecurOs.Tests
         public IBCustomDevice Instance { get; private set; }
         public IBNetDriver Client { get; private set; }
         public string DeviceFilePath { get; }
+        public string ClientLog { get; } = Path.GetTempFileName();
+        public string ClientInput { get; } = Path.GetTempFileName();
 
         public DriverTestHost(bool driverHost, Action<DeviceFile> edit = null)
         {
@@ -27,6 +29,9 @@ namespace SecurOs.Tests
             edit?.Invoke(file);
             File.WriteAllText(DeviceFilePath, JsonConvert.SerializeObject(file));
             Core = new InMemoryCore(DeviceFilePath, driverHost) { Output = TextWriter.Null };
+            // The video client stand-in that a workstation driver starts reports to and reads from these files.
+            Environment.SetEnvironmentVariable("UNIVERSAL_CLIENT_LOG", ClientLog);
+            Environment.SetEnvironmentVariable("UNIVERSAL_CLIENT_INPUT", ClientInput);
             DriverClass = new DriverClass { Core = Core };
         }
 
@@ -57,7 +62,15 @@ namespace SecurOs.Tests
                 Instance.DestroyDone();
             }
             Client?.DestroyDone();
+            // A workstation driver starts the video client and leaves it running, as the real one does.
+            if (!Core.DriverHost)
+            {
+                var serving = VideoServerProcess.Until(() => File.ReadAllLines(ClientLog).FirstOrDefault(x => x.StartsWith("serving")), 15000);
+                System.Diagnostics.Process.GetProcessById(int.Parse(serving.Split(' ').Last())).Kill();
+            }
             File.Delete(DeviceFilePath);
+            File.Delete(ClientLog);
+            File.Delete(ClientInput);
         }
     }
 }

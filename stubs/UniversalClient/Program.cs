@@ -50,7 +50,7 @@ namespace UniversalClient
             _entity.Init(_context);
 
             _pipe = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            Print("serving " + pipeName);
+            Print($"serving {pipeName} pid {System.Diagnostics.Process.GetCurrentProcess().Id}");
             new Thread(ReadCommands) { IsBackground = true }.Start();
             _pipe.WaitForConnection();
             Print("driver connected");

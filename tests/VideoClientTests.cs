@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using SecurOs.Common;
+using Xunit;
+
+namespace SecurOs.Tests
+{
+    /// <summary>
+    /// A workstation driver with the video client stand-in that it starts itself, and the video server stand-in.
+    /// </summary>
+    public class VideoClientTests
+    {
+        [Fact]
+        public void WorkstationDrivesTheClientAndAnswersIt()
+        {
+            var today = DateTime.Today.ToString("yyyy-MM-dd");
+
+            var remembered = new WindowsList();
+            remembered.RemoveAll();
+            remembered.Add("127.0.0.1", 1, new StoredWindow { CameraIndex = 1, Type = StoredWindowType.Live });
+
+            using (var server = new VideoServerProcess())
+            using (var host = new DriverTestHost(false, file => server.Configure(DriverTestHost.Find(file, 2))))
+            {
+                var log = host.ClientLog;
+                string Seen(string text)
+                {
+                    try
+                    {
+                        return VideoServerProcess.Until(() => File.ReadAllLines(log).FirstOrDefault(x => x.Contains(text)), 40000);
+                    }
+                    catch (TimeoutException)
+                    {
+                        throw new TimeoutException($"the client did not show \"{text}\":\n{File.ReadAllText(log)}");
+                    }
+                }
+                void Type(string line) => File.AppendAllText(host.ClientInput, line + Environment.NewLine);
+
+                // As CreateClient joins it, but reached behind the licence check, which the stand-in core never passes.
+                var driver = new IntDrvClass(1, 0, host.Core);
+                driver.LoadDevices();
+                try
+                {
+                    // D4: the client is started and connected, and the remembered window reopened.
+                    Seen("driver connected");
+                    Seen("received ViewWindowVideo CameraIndex=1");
+                    Seen("rtp 1 start rtsp://127.0.0.1:18554/live/1");
+
+                    // D5: live video and archive with their URLs; D8: the archive's intervals from the server.
+                    driver.ShowVideo(5, false);
+                    Seen("rtp 2 start rtsp://127.0.0.1:18554/live/2");
+                    driver.PlayArchive(3, DateTime.Today.AddMinutes(15));
+                    Seen($"start rtsp://127.0.0.1:18554/archive/1?start={today}T00:15:00");
+                    Seen("intervals camera 1 of 127.0.0.1: 00:10:00-00:20:00");
+
+                    // D8: a closed window remembered, kept in the file, then forgotten.
+                    Type("live-close 127.0.0.1 2 true 10 20 300 200");
+                    VideoServerProcess.Until(() => driver.OpenWindows.GetItems("127.0.0.1").FirstOrDefault(x => x.CameraIndex == 2 && x.Width == 300));
+                    var kept = new WindowsList();
+                    kept.Load();
+                    Assert.Contains(kept.GetItems("127.0.0.1"), x => x.CameraIndex == 2 && x.Left == 10 && x.Height == 200);
+
+                    // D4: a reload with the client connected: polyscreen settings, the server connect, signal-lost marks.
+                    driver.ReloadDevices();
+                    Seen("received ApplyPolyscreenSettings");
+                    Seen("received Connect RegistratorIP=127.0.0.1");
+                    Seen("received SetSignalLostMsg");
+
+                    Type("live-close 127.0.0.1 2 false 0 0 0 0");
+                    VideoServerProcess.Until(() => driver.OpenWindows.GetItems("127.0.0.1").Any(x => x.CameraIndex == 2) ? null : "");
+
+                    Type("restart-live 127.0.0.1 2");
+                    Seen("received RestartVideo");
+                    Assert.Contains("LiveUrl=rtsp://127.0.0.1:18554/live/2", Seen("received RestartVideo"));
+                    Type($"restart-archive 127.0.0.1 1 {today}T00:12:00");
+                    Assert.Contains($"Url=rtsp://127.0.0.1:18554/archive/1?start={today}T00:12:00", Seen("received RestartArchiveVideo"));
+
+                    // D6: show/hide and close all, which waits for the client's answer.
+                    driver.ShowAll(false);
+                    Seen("received ShowDriverWindows Visible=False");
+                    driver.CloseAll();
+                    Seen("all windows closed");
+                    Assert.Empty(driver.OpenWindows.GetItems("127.0.0.1"));
+                }
+                finally
+                {
+                    driver.ExitDevices();
+                    driver.Done();
+                }
+            }
+        }
+    }
+}
