@@ -168,6 +168,7 @@ namespace Fors.Bastion.Com
             DriverHost = driverHost;
             File = JsonConvert.DeserializeObject<DeviceFile>(System.IO.File.ReadAllText(deviceFilePath));
             _devices = Build(File.Devices);
+            _lastSdn = AllDevices.Select(x => x.SDN).DefaultIfEmpty(0).Max();
         }
 
         private List<CoreDevice> Build(IEnumerable<DeviceRecord> records) => records.Select(x => new CoreDevice(this, x, null)).ToList();
@@ -177,13 +178,14 @@ namespace Fors.Bastion.Com
             lock (_lock) Output.WriteLine(line);
         }
 
+        // SDNs are never given twice, also to devices of a copy that is not saved.
         internal int NextSdn()
         {
             lock (_lock)
-                return _devices.SelectMany(x => x.Self()).Select(x => x.SDN).DefaultIfEmpty(0).Max() + 1 + _pendingSdn++;
+                return ++_lastSdn;
         }
 
-        private int _pendingSdn;
+        private int _lastSdn;
 
         public IEnumerable<CoreDevice> AllDevices => _devices.SelectMany(x => x.Self());
 
@@ -213,7 +215,6 @@ namespace Fors.Bastion.Com
         {
             var records = Enumerable.Range(0, aList.Count).Select(i => ((CoreDevice)aList[i]).Record);
             var copies = JsonConvert.DeserializeObject<List<DeviceRecord>>(JsonConvert.SerializeObject(records));
-            _pendingSdn = 0;
             return new UnknownList(Build(copies));
         }
 
@@ -224,7 +225,6 @@ namespace Fors.Bastion.Com
                 var saved = Enumerable.Range(0, aList.Count).Select(i => ((CoreDevice)aList[i]).Record).ToList();
                 File.Devices = JsonConvert.DeserializeObject<List<DeviceRecord>>(JsonConvert.SerializeObject(saved));
                 _devices = Build(File.Devices);
-                _pendingSdn = 0;
                 System.IO.File.WriteAllText(_path, JsonConvert.SerializeObject(File, Formatting.Indented));
             }
             Print($"saved {aList.Count} driver device(s)");

@@ -166,7 +166,19 @@ namespace SecurOs.Client
         {
             try
             {
-                var time = DateTime.Parse(timeText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                return GetArchiveImage(DateTime.Parse(timeText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind));
+            }
+            catch (Exception e)
+            {
+                (e.Message + e.StackTrace).SendDebugMessage();
+                return null;
+            }
+        }
+
+        private byte[] GetArchiveImage(DateTime time)
+        {
+            try
+            {
                 return Server.GetArchiveImage(Input, time).Result;
             }
             catch (Exception e)
@@ -180,7 +192,7 @@ namespace SecurOs.Client
         {
             if (!_model.AnalyticEnabled) return;
 
-            var image = SaveEventImage ? GetArchiveImage(time.ToString("o", CultureInfo.InvariantCulture)) : null;
+            var image = SaveEventImage ? GetArchiveImage(time) : null;
             var msgInfo = DeviceMessageInfoList.GetMsgFor(type, CompressImage(image));
             msgInfo.Time = time;
             msgInfo.Data = text ?? string.Empty;
@@ -241,7 +253,5 @@ namespace SecurOs.Client
             _fragmentTimer = null;
             base.Done();
         }
-
-        public override uint GetLicenseId() => _model.GetLicenseId();
     }
 }
