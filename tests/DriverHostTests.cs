@@ -36,6 +36,7 @@ namespace SecurOs.Tests
         [Fact]
         public void RegistrationFilesAndRemovesTheCategoryKey()
         {
+            Assert.NotEqual(Guid.Empty, typeof(IBCustomDeviceClass).GUID);
             var key = $"CLSID\\{typeof(DriverInfo).GUID:B}\\Implemented Categories\\{typeof(IBCustomDeviceClass).GUID:B}";
             DriverInfo.Reg(typeof(DriverInfo));
             using (var filed = Registry.ClassesRoot.OpenSubKey(key))

@@ -48,6 +48,20 @@ namespace SecurOs.Tests
             return this;
         }
 
+        /// <summary>The video client process that the workstation driver started, or null when it has ended.</summary>
+        public System.Diagnostics.Process ClientProcess()
+        {
+            var serving = VideoServerProcess.Until(() => File.ReadAllLines(ClientLog).FirstOrDefault(x => x.StartsWith("serving")), 15000);
+            try
+            {
+                return System.Diagnostics.Process.GetProcessById(int.Parse(serving.Split(' ').Last()));
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+
         public static DeviceRecord Find(DeviceFile file, int sdn) =>
             file.Devices.SelectMany(Flatten).First(x => x.Sdn == sdn);
 
@@ -62,11 +76,11 @@ namespace SecurOs.Tests
                 Instance.DestroyDone();
             }
             Client?.DestroyDone();
-            // A workstation driver starts the video client and leaves it running, as the real one does.
+            // A client that the workstation driver started and never reached before it stopped keeps serving its pipe.
             if (!Core.DriverHost)
             {
-                var serving = VideoServerProcess.Until(() => File.ReadAllLines(ClientLog).FirstOrDefault(x => x.StartsWith("serving")), 15000);
-                System.Diagnostics.Process.GetProcessById(int.Parse(serving.Split(' ').Last())).Kill();
+                var client = ClientProcess();
+                if (client != null && !client.WaitForExit(5000)) client.Kill();
             }
             File.Delete(DeviceFilePath);
             File.Delete(ClientLog);

@@ -55,12 +55,22 @@ namespace SecurOs.Tests
                     Seen($"start rtsp://127.0.0.1:18554/archive/1?start={today}T00:15:00");
                     Seen("intervals camera 1 of 127.0.0.1: 00:10:00-00:20:00");
 
+                    // M3: the archive window's agent pauses, resumes and estimates the position from its start.
+                    Type("archive-pause 127.0.0.1 1");
+                    Seen("rtp 3 pause");
+                    Type("archive-play 127.0.0.1 1");
+                    Seen("rtp 3 play");
+                    Type("archive-frame 127.0.0.1 1");
+                    Assert.StartsWith($"position {today} 00:15:0", Seen("position"));
+
                     // D8: a closed window remembered, kept in the file, then forgotten.
                     Type("live-close 127.0.0.1 2 true 10 20 300 200");
-                    VideoServerProcess.Until(() => driver.OpenWindows.GetItems("127.0.0.1").FirstOrDefault(x => x.CameraIndex == 2 && x.Width == 300));
-                    var kept = new WindowsList();
-                    kept.Load();
-                    Assert.Contains(kept.GetItems("127.0.0.1"), x => x.CameraIndex == 2 && x.Left == 10 && x.Height == 200);
+                    VideoServerProcess.Until(() =>
+                    {
+                        var kept = new WindowsList();
+                        kept.Load();
+                        return kept.GetItems("127.0.0.1").FirstOrDefault(x => x.CameraIndex == 2 && x.Left == 10 && x.Width == 300 && x.Height == 200);
+                    });
 
                     // D4: a reload with the client connected: polyscreen settings, the server connect, signal-lost marks.
                     driver.ReloadDevices();
@@ -89,6 +99,11 @@ namespace SecurOs.Tests
                     driver.ExitDevices();
                     driver.Done();
                 }
+
+                // D4, M5: the driver's stop closes the client's pipe, and the client ends by itself.
+                Seen("driver disconnected");
+                var client = host.ClientProcess();
+                Assert.True(client == null || client.WaitForExit(15000));
             }
         }
     }

@@ -522,7 +522,7 @@ namespace SecurOs
 
 		/// <summary>
 		/// Devices stop before the licence and GUI are released, and the client thread is joined
-		/// before the messenger is cleared.
+		/// and the client's pipe closed before the messenger is cleared.
 		/// </summary>
 		public void Done()
 		{
@@ -535,6 +535,7 @@ namespace SecurOs
 			this._gui = null;
 
 			StopCheckClient();
+			_clientHostProxy.Dispose();
 
 			this.Messenger = null;
 		}

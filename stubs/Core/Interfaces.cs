@@ -1,5 +1,6 @@
 // Stand-in for the security-system core: the interfaces the driver calls, with only the members it calls.
 using System;
+using System.Runtime.InteropServices;
 using System.Xml.Linq;
 
 namespace Fors.Bastion.Com
@@ -13,6 +14,7 @@ namespace Fors.Bastion.Com
         Guid DriverClassCLSID { get; }
     }
 
+    [Guid("41BFC632-799E-4A94-B73D-AFDFC3BD584F")]
     public interface IBCustomDeviceClass
     {
         object Core { get; set; }

@@ -1,12 +1,16 @@
 // Stand-in for the video client process. It serves the pipe that its argument names (-Normal:
 // UniversalClient.Pipe, -DriverHost: UniversalClientHost.Pipe), prints every command the driver sends,
 // answers each command that waits for an answer, and hands the window and connect commands to the driver
-// module SecurOs.Module, loaded through its Autofac module. Commands typed on stdin (or written to the file
-// that UNIVERSAL_CLIENT_INPUT names) go to the driver:
+// module SecurOs.Module, loaded through its Autofac module. It reads commands only from the file that
+// UNIVERSAL_CLIENT_INPUT names, never from stdin. These go to the driver:
 //   live-close IP INPUT REMEMBER X Y WIDTH HEIGHT
 //   archive-close IP INPUT REMEMBER TIME X Y WIDTH HEIGHT     (TIME as yyyy-MM-ddTHH:mm:ss)
 //   restart-live IP INPUT
 //   restart-archive IP INPUT TIME
+// These work on the newest archive window of that camera through its archive agent:
+//   archive-pause IP INPUT     OnPause
+//   archive-play IP INPUT      OnPauseResume
+//   archive-frame IP INPUT     PositionCompute for the window's position; prints position yyyy-MM-dd HH:mm:ss
 // What it prints also goes to the file that UNIVERSAL_CLIENT_LOG names. It ends when the driver leaves the pipe.
 using System;
 using System.Collections.Generic;
@@ -171,10 +175,12 @@ namespace UniversalClient
         private static void OpenArchive(string ip, int cameraIndex, string url, DateTime start)
         {
             var screen = OpenChannel(ip, cameraIndex, null, null);
-            var window = new ArchiveWindow(ip, cameraIndex, screen, _entity.CreateAgent()) { ArchiveStreamInfo = new StreamInfo { Url = url } };
+            var window = new ArchiveWindow(ip, cameraIndex, screen, _entity.CreateAgent())
+                { ArchiveStreamInfo = new StreamInfo { Url = url }, StartTime = start, Position = start };
             lock (ArchiveWindows) ArchiveWindows.Add(window);
             window.Agent.OnStartArchive(window, start, false);
             Print($"archive window camera {cameraIndex} of {ip}: {(window.Agent.ArchiveStreamStart(window, window.stream_inx, screen.ChannelIndex) ? "playing" : "failed")}");
+            window.Agent.OnStartArchiveInPolyscreen(window);
         }
 
         private static void SetIntervals(string ip, int cameraIndex, string xml)
@@ -201,15 +207,13 @@ namespace UniversalClient
         private static void ReadCommands()
         {
             var inputPath = Environment.GetEnvironmentVariable("UNIVERSAL_CLIENT_INPUT");
-            var reader = string.IsNullOrEmpty(inputPath)
-                ? Console.In
-                : new StreamReader(new FileStream(inputPath, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite));
+            if (string.IsNullOrEmpty(inputPath)) return;
+            var reader = new StreamReader(new FileStream(inputPath, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite));
             while (true)
             {
                 var line = reader.ReadLine();
                 if (line == null)
                 {
-                    if (string.IsNullOrEmpty(inputPath)) return;
                     Thread.Sleep(200);
                     continue;
                 }
@@ -257,7 +261,25 @@ namespace UniversalClient
                     parameters["WindowIndex"] = 0;
                     Send(nameof(CommandsType.QueryRestartArchiveVideo), parameters);
                     break;
+                case "archive-pause":
+                    var paused = NewestArchive(words);
+                    paused.Agent.OnPause(paused);
+                    break;
+                case "archive-play":
+                    var played = NewestArchive(words);
+                    played.Agent.OnPauseResume(played);
+                    break;
+                case "archive-frame":
+                    var window = NewestArchive(words);
+                    window.Position = window.Agent.PositionCompute(window, 0, window.Position, ref window.StartTime);
+                    Print($"position {window.Position:yyyy-MM-dd HH:mm:ss}");
+                    break;
             }
+        }
+
+        private static ArchiveWindow NewestArchive(string[] words)
+        {
+            lock (ArchiveWindows) return ArchiveWindows.Last(x => x.Ip == words[1] && x.CameraIndex == int.Parse(words[2]));
         }
 
         /// <summary>An archive window: asks the driver for its intervals and its stream restarts.</summary>
@@ -286,6 +308,8 @@ namespace UniversalClient
             public int CameraIndex { get; }
             public IDriverArchiveAgent Agent { get; }
             public DateTime RequestedDay { get; private set; }
+            public DateTime StartTime;
+            public DateTime Position;
             public ArhiveChannelScreen ArchChannel => this;
         }
     }

@@ -123,9 +123,6 @@ namespace SecurOs.Transport
         /// anything is waiting for it. Returns null when sending fails or the wait is cancelled.
         /// Throws TimeoutException when no reply comes within the timeout.
         /// </summary>
-        public T SendCommandSync<T>(InputCommandBase sendCmd, CancellationToken token = default, int timeout = WaitTime)
-            where T : OutputCommandBase => SendCommandSync(sendCmd, token, timeout) as T;
-
         public OutputCommandBase SendCommandSync(InputCommandBase sendCmd, CancellationToken token = default,
             int timeout = WaitTime)
         {
@@ -162,6 +159,9 @@ namespace SecurOs.Transport
                 throw new TimeoutException("Истекло время ожидания ответа от клиента");
             return null;
         }
+
+        public T SendCommandSync<T>(InputCommandBase sendCmd, CancellationToken token = default, int timeout = WaitTime)
+            where T : OutputCommandBase => SendCommandSync(sendCmd, token, timeout) as T;
 
         private void SetReceiveCmd(OutputCommandBase cmd, uint msgId)
         {
