@@ -68,6 +68,8 @@ namespace UniversalClient
                 Print("driver disconnected");
             }
             _entity.Dispose();
+            // Mono may hold a returned process for half a minute on an idle pool thread; the client ends now.
+            Environment.Exit(0);
             return 0;
         }
 

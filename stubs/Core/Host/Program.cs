@@ -87,6 +87,8 @@ namespace CoreHost
                                 client.DestroyDone();
                             }
                             core.Print("stopped");
+                            // Mono may hold a returned process for half a minute on an idle pool thread; the host ends now.
+                            Environment.Exit(0);
                             return 0;
                         default:
                             Console.Error.WriteLine("unknown command: " + words[0]);
