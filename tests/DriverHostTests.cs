@@ -22,6 +22,8 @@ namespace SecurOs.Tests
                        // A camera under the inactive server and a licence under a camera without analytics stay unlicensed.
                        DriverTestHost.Find(file, 6).Children.Add(new DeviceRecord { Sdn = 7, DevType = 1, Address = 1 });
                        DriverTestHost.Find(file, 5).Children.Add(new DeviceRecord { Sdn = 8, DevType = 37 });
+                       // A child of a type the driver does not know is left out of its tree.
+                       DriverTestHost.Find(file, 2).Children.Add(new DeviceRecord { Sdn = 9, DevType = 99 });
                    }).StartHost())
             {
                 Assert.All(host.Core.AllDevices, device => Assert.Equal(2, device.State));
@@ -114,7 +116,9 @@ namespace SecurOs.Tests
             Assert.Equal(10, PtzCommand.Down_Right.ParsePtzCmd(250).PanSpeed);
             Assert.Equal(-10, PtzCommand.Down_Right.ParsePtzCmd(250).TiltSpeed);
             Assert.Equal(-5, PtzCommand.Zoom_out.ParsePtzCmd(55).ZoomSpeed);
-            Assert.Equal(AnalyticEventType.CounterObject, "lineCross".ParseEventType());
+            Assert.Equal(AnalyticEventType.CrossLine, "lineCross".ParseEventType());
+            Assert.Equal(AnalyticEventType.CounterObject, "crossCounter".ParseEventType());
+            Assert.Equal(3, Newtonsoft.Json.JsonConvert.DeserializeObject<SecurOs.Contracts.Settings>("{\"PRESET.name.count\":\"3\"}").PresetNameCount);
             Assert.Throws<ArgumentException>(() => "unknown".ParseEventType());
             Assert.Equal(CameraState.Connected, "ARMED".ParseCamState());
             Assert.Equal(CameraState.Undefined, ((string)null).ParseCamState());
@@ -122,6 +126,24 @@ namespace SecurOs.Tests
             Assert.False(Utils.CheckIp("256.0.0.1"));
             Assert.False(Utils.CheckIp("localhost"));
             Assert.False(Utils.CheckIp("1.2.3"));
+        }
+
+        [Fact]
+        public void TimersSetAgainFromTheirDelegateFireAgain()
+        {
+            var firings = new System.Collections.Concurrent.BlockingCollection<int>();
+            IntervalTimer timer = null;
+            timer = new IntervalTimer(() => { firings.Add(0); if (firings.Count == 1) timer.ChangeInterval(50); });
+            timer.Start(10);
+            Assert.True(firings.TryTake(out _, 3000) && firings.TryTake(out _, 3000));
+
+            var states = new System.Collections.Concurrent.BlockingCollection<object>();
+            IntervalTimerExtand extand = null;
+            extand = new IntervalTimerExtand(state => { states.Add(state); if ((string)state == "first") extand.ChangeInterval(50, "again"); });
+            extand.Start(10, "first");
+            Assert.True(states.TryTake(out _, 3000));
+            Assert.True(states.TryTake(out var again, 3000));
+            Assert.Equal("again", again);
         }
 
         [Fact]

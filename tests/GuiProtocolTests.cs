@@ -78,6 +78,13 @@ namespace SecurOs.Tests
                 var refused = JsonConvert.DeserializeObject<RegistratorInfo>(Call(pipe, 2, GuiMessageType.GetServer, request).Msg.Data);
                 Assert.Equal(RegistratorState.ServerConnectError, refused.State);
                 Assert.False(refused.Connected);
+
+                // A body that is no package ends the driver's reader, which disconnects so that its next send connects again.
+                var junk = new byte[12];
+                BitConverter.GetBytes(4).CopyTo(junk, 4);
+                Encoding.UTF8.GetBytes("junk").CopyTo(junk, 8);
+                pipe.Write(junk, 0, junk.Length);
+                VideoServerProcess.Until(() => SecurOs.Gui.GuiHostProxy.IsHostConnected ? null : "");
             }
         }
 

@@ -80,6 +80,7 @@ namespace SecurOs.Tests
         [Fact]
         public void ServerConnectRestartsOnlyThatServersCamerasInThePolyscreen()
         {
+            Open("10.1.1.2", 1, 4, true);
             Open("10.1.1.1", 1, 1, true);
             Open("10.1.1.1", 2, 2, false);
             Open("10.1.1.2", 3, 3, true);

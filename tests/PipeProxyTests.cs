@@ -10,7 +10,7 @@ namespace SecurOs.Tests
     public class PipeProxyTests
     {
         [Fact]
-        public void MessagesAreFramedBothWaysAndABadHeaderStopsReading()
+        public void MessagesAreFramedBothWaysAndABadHeaderStopsReadingAndDisconnects()
         {
             Assert.False(new PipeProxy("SecurOs.Test.Missing.Pipe").SendMsg("nobody"));
 
@@ -35,9 +35,9 @@ namespace SecurOs.Tests
 
                 BitConverter.GetBytes(1).CopyTo(frame, 0);
                 server.Write(frame, 0, frame.Length);
-                BitConverter.GetBytes(0).CopyTo(frame, 0);
-                server.Write(frame, 0, frame.Length);
                 Assert.Null(received.Take(1000));
+                // The reader that stopped has disconnected, so the next send connects again.
+                Assert.False(proxy.IsHostConnected);
                 proxy.DisconnectFromHost(false);
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Universal.Common;
 
@@ -23,9 +24,10 @@ namespace SecurOs.Module
 
         public void Dispose()
         {
-            // The live channels of this camera stop with it.
+            // The live channels of this camera stop with it; a channel's stream URL names its recorder's host.
             foreach (var screen in _context.ChannelService.ChannelsScreens.GetValues()
-                         .Where(x => x.CI.CameraIndex == CameraIndex && x.Started))
+                         .Where(x => x.CI.CameraIndex == CameraIndex && x.Started
+                                     && string.Equals(new Uri(x.LiveStreamInfo.Url).Host, RegistratorIP, StringComparison.OrdinalIgnoreCase)))
             {
                 screen.Stop();
             }

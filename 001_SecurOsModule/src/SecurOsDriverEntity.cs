@@ -47,8 +47,10 @@ namespace SecurOs.Module
 			        if (_context.Polyscreen.ContainsCam(cam.CameraIndex, ip))
 			        {
 				        // Запускаем rtp для каждой найденной камеры
+				        // The channel is this recorder's when its stream URL names the recorder's host.
 				        _context.ChannelService.ChannelsScreens.GetValues()
-					        .FirstOrDefault(chs => chs.CI.CameraIndex == cam.CameraIndex && chs.LiveStreamInfo?.Url != null)?.Start();
+					        .FirstOrDefault(chs => chs.CI.CameraIndex == cam.CameraIndex && chs.LiveStreamInfo?.Url != null
+					                               && string.Equals(new Uri(chs.LiveStreamInfo.Url).Host, ip, StringComparison.OrdinalIgnoreCase))?.Start();
 			        }
 		        }
 	        }

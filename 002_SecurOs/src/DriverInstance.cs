@@ -143,7 +143,7 @@ namespace SecurOs
         }
 
         /// <summary>
-        /// Only CloseAll and DvrPlayArchive are handled here. Every other driver action code is
+        /// Only CloseAll and PlayArchive are handled here. Every other driver action code is
         /// ignored.
         /// </summary>
         private void DriverActionExecute(int aDevice, int aActionCode, bool isReaction, string paramValue)

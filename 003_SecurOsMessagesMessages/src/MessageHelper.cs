@@ -60,8 +60,8 @@ namespace SecurOs.Messages.Messages
         /// <returns>Карракс команда</returns>
         public static MessageCore.MessageCore GetMessageCore(string streamBody)
         {
-            // Decodes with Encoding.Default, matching MessageCore.ToString.
-            using (var memoryStream = new MemoryStream(Encoding.Default.GetBytes(streamBody)))
+            // Encodes with UTF-8, matching MessageCore.ToString.
+            using (var memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(streamBody)))
             {
                 return (MessageCore.MessageCore)sr.Deserialize(memoryStream);
             }

@@ -18,6 +18,12 @@ namespace SecurOs.Client
         /// </summary>
         private Timer _timer;
 
+        /// <summary>
+        /// Counts each Start and ChangeInterval, so that the callback stops only a timer that was
+        /// not set again while its delegate ran.
+        /// </summary>
+        private int _generation;
+
         // Делегат для срабатывания таймера
         internal delegate void OnTime();
         private OnTime _OnTime;
@@ -45,6 +51,7 @@ namespace SecurOs.Client
             }
             // The period is close to int.MaxValue ms, so after the first firing the next one comes
             // about 24.8 days later, and the callback stops the timer before that.
+            _generation++;
             _timer = new Timer(TimerCallBack, null, interval, MAX_PERIOD);
             IsRunning = true;
         }
@@ -57,11 +64,13 @@ namespace SecurOs.Client
         {
             // Does nothing when the timer is stopped; it changes the delay but never starts a
             // timer.
+            _generation++;
             _timer?.Change(interval, MAX_PERIOD);
         }
 
         private void TimerCallBack(object obj)
         {
+            var generation = _generation;
             try
             {
                 _OnTime?.Invoke();
@@ -73,8 +82,9 @@ namespace SecurOs.Client
             finally
             {
                 // Always stops after a single firing, even when the delegate throws, so the timer
-                // is one-shot unless it is started again.
-                Stop();
+                // is one-shot unless it is started again or changed meanwhile.
+                if (generation == _generation)
+                    Stop();
             }
 
         }

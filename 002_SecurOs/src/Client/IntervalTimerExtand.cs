@@ -21,6 +21,12 @@ namespace SecurOs.Client
 
         private Timer _timer;
 
+        /// <summary>
+        /// Counts each start and interval change, so that the callback stops only a timer that was
+        /// not set again while its delegate ran.
+        /// </summary>
+        private int _generation;
+
         // Делегат для срабатывания таймера
         internal delegate void OnTime(object obj);
         private OnTime _onTime;
@@ -54,6 +60,7 @@ namespace SecurOs.Client
             }
             // State is set before the timer is created so the first firing sees the new value.
             State = state;
+            _generation++;
             _timer = new Timer(TimerCallBack, null, interval, MAX_PERIOD);
             IsRunning = true;
         }
@@ -72,6 +79,7 @@ namespace SecurOs.Client
                 if (IsRunning)
                 {
                     State = state;
+                    _generation++;
                     _timer?.Change(interval, MAX_PERIOD);
                 }
                 else
@@ -83,6 +91,7 @@ namespace SecurOs.Client
 
         private void TimerCallBack(object obj)
         {
+            var generation = _generation;
             try
             {
                 // State is read at firing time, so a ChangeInterval call just before the firing
@@ -96,8 +105,12 @@ namespace SecurOs.Client
             finally
             {
                 // The one-shot rule is the same as in IntervalTimer: the timer stops after every
-                // firing.
-                Stop();
+                // firing, unless it was started again or changed meanwhile.
+                lock (_syncObject)
+                {
+                    if (generation == _generation)
+                        Stop();
+                }
             }
         }
 

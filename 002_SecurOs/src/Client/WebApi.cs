@@ -179,9 +179,7 @@ namespace SecurOs.Client
             {
                 return null;
             }
-            // Encoding.Default is the system ANSI code page, so characters outside it are lost
-            // from the body.
-            var requestData = System.Text.Encoding.Default.GetBytes(content);
+            var requestData = System.Text.Encoding.UTF8.GetBytes(content);
             WebRequest remoteReq = WebRequest.Create(msgToSend);
             remoteReq.Timeout = RESPONSE_WAITE_TIME;//ms
             remoteReq.Method = method;
@@ -216,6 +214,8 @@ namespace SecurOs.Client
                 }
 
                 // 401 and 404 become exceptions of their own types so callers can tell them apart.
+                // The error response is closed, so its connection is free for the next request.
+                using (response)
                 switch (response.StatusCode)
                 {
                     case HttpStatusCode.Unauthorized:
@@ -284,6 +284,7 @@ namespace SecurOs.Client
                     throw;
                 }
 
+                using (response)
                 switch (response.StatusCode)
                 {
                     case HttpStatusCode.Unauthorized:

@@ -84,7 +84,7 @@ namespace SecurOs.Common
             switch (type)
             {
                 case "crossCounter":
-                    return AnalyticEventType.CrossLine;
+                    return AnalyticEventType.CounterObject;
                 case "wrongDirection":
                     return AnalyticEventType.WrongDirection;
                 case "dwelling":
@@ -104,15 +104,14 @@ namespace SecurOs.Common
                 case "loitering":
                     return AnalyticEventType.Loitering;
                 case "lineCross":
-                    return AnalyticEventType.CounterObject;
+                    return AnalyticEventType.CrossLine;
                 default:
                     throw new ArgumentException($"Не удалось определить тип события для параметра {type}");
             }
         }
 
         /// <summary>
-        /// Accepts only four dot-separated integers each below 256; negative parts such as "-1"
-        /// still pass because only the upper bound is checked.
+        /// Accepts only four dot-separated integers each from 0 to 255.
         /// </summary>
         public static bool CheckIp(string address)
         {
@@ -122,7 +121,7 @@ namespace SecurOs.Common
             }
 
             string[] ip = address.Split('.');
-            return (ip.Length == 4) && (ip.All(n => int.TryParse(n, out _)) && ip.Select(int.Parse).All(n => n < 256));
+            return (ip.Length == 4) && (ip.All(n => int.TryParse(n, out _)) && ip.Select(int.Parse).All(n => n >= 0 && n < 256));
         }
 
         /// <summary>
@@ -199,7 +198,7 @@ namespace SecurOs.Common
         /// </summary>
         public static byte[] ResizeJpeg(byte[] imageArray, int quality)
         {
-            System.Drawing.Image image = ByteArrayToImage(imageArray);
+            using System.Drawing.Image image = ByteArrayToImage(imageArray);
             var imageCodecInfos = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();
 
             var jgpEncoder = imageCodecInfos.LastOrDefault(e => e.MimeType == "image/jpeg");

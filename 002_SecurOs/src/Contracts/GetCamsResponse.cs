@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
 namespace SecurOs.Contracts
 {
     public class Filter
@@ -10,21 +11,20 @@ namespace SecurOs.Contracts
     }
 
     /// <summary>
-    /// Camera settings as strings; the count properties use DataMember names containing dots, which
-    /// JSON.NET honours only when the class carries DataContract.
+    /// Camera settings as strings; the count properties are read under their dotted names.
     /// </summary>
     public class Settings
     {
-        [DataMember(Name = "PRESET.name.count")]
+        [JsonProperty("PRESET.name.count")]
         public int PresetNameCount { get; set; }
 
-        [DataMember(Name = "PRESET.preset.count")]
+        [JsonProperty("PRESET.preset.count")]
         public int PresetPresetCount { get; set; }
 
-        [DataMember(Name = "TOUR.name.count")]
+        [JsonProperty("TOUR.name.count")]
         public int TourNameCount { get; set; }
 
-        [DataMember(Name = "TOUR.tour.count")]
+        [JsonProperty("TOUR.tour.count")]
         public int TourTourCount { get; set; }
 
         public string advanced { get; set; }

@@ -76,7 +76,16 @@ namespace SecurOs.Gui
             // entry exists.
             _callMap[callId] = result;
             var msg = Pack(pack);
-            pipe.Write(msg, 0, msg.Length);
+            try
+            {
+                pipe.Write(msg, 0, msg.Length);
+            }
+            catch (Exception)
+            {
+                // A pipe closed meanwhile fails the call and leaves no entry behind.
+                _callMap.TryRemove(callId, out _);
+                return false;
+            }
             if (result.Task.Wait(WAIT_TIME, token))
             {
                 return result.Task.Result;
@@ -188,16 +197,16 @@ namespace SecurOs.Gui
         public void KillHostProcess()
         {
             Process[] processesByName = Process.GetProcessesByName(HostProcessName);
-            try
+            foreach (var p in processesByName)
             {
-                foreach (var p in processesByName)
+                try
                 {
                     p.Kill();
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception)
+                {
 
+                }
             }
         }
 
@@ -222,7 +231,7 @@ namespace SecurOs.Gui
         /// <returns>Размер тела пакета</returns>
         private static int AnalyzeHeader(byte[] header)
         {
-            // A version other than 0 throws, which stops the reader loop without disconnecting.
+            // A version other than 0 throws, which stops the reader loop and disconnects.
             if (header.Length != HeaderSize)
                 throw new ArgumentException();
             //Прочитать версию протокола
@@ -311,15 +320,12 @@ namespace SecurOs.Gui
                     // work to the thread pool.
                     OnMsg?.Invoke(this, result);
                 }
-                catch (IOException)
-                {
-                    // Only I/O failure disconnects; any other exception ends the reader with the
-                    // pipe still assigned.
-                    DisconnectFromHost(false);
-                    break;
-                }
                 catch (Exception)
                 {
+                    // Any failure ends the reader and disconnects, so the next send connects
+                    // again; a reader whose pipe was already replaced leaves the new one alone.
+                    if (_pipe == pipe)
+                        DisconnectFromHost(false);
                     break;
                 }
             }
@@ -340,6 +346,11 @@ namespace SecurOs.Gui
                 stream = _pipe;
                 _pipe = null;
             }
+
+            // Calls still waiting for their acknowledgement fail now, not after WAIT_TIME.
+            foreach (var callId in _callMap.Keys)
+                if (_callMap.TryRemove(callId, out var call))
+                    call.TrySetResult(false);
 
             // withWait lets the GUI read pending data before the pipe is closed.
             if (withWait)

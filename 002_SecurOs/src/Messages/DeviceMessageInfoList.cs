@@ -267,10 +267,8 @@ namespace SecurOs.Messages
                             throw new ArgumentOutOfRangeException(nameof(moveDirection), moveDirection, null);
                     }
 
-                // An unhandled status is reported under the moveDirection parameter name and
-                // value, not under status.
                 default:
-                    throw new ArgumentOutOfRangeException(nameof(moveDirection), moveDirection,
+                    throw new ArgumentOutOfRangeException(nameof(status), status,
                         null);
             }
         }

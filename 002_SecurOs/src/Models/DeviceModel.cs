@@ -20,7 +20,7 @@ namespace SecurOs.Models
 
         /// <summary>
         /// Device type codes: 0 driver, 26 recorder, 1 camera, 37 licence. Any other code gives
-        /// null, and that null is still added to the parent's list.
+        /// null, which the parent leaves out of its list.
         /// </summary>
         public static DeviceModel Create(IBSubDevice coreDevice, DeviceModel parent, IBCore2 core)
         {
@@ -58,7 +58,9 @@ namespace SecurOs.Models
             _nesteDeviceList = new List<DeviceModel>();
             for (var i = 0; i < nestedDeviceList.Count; i++)
             {
-                _nesteDeviceList.Add(Create((IBSubDevice)nestedDeviceList[i], this, _core));
+                var nestedDevice = Create((IBSubDevice)nestedDeviceList[i], this, _core);
+                if (nestedDevice != null)
+                    _nesteDeviceList.Add(nestedDevice);
             }
         }
 

@@ -135,13 +135,17 @@ namespace SecurOs.Transport
             try
             {
                 if (!SendCommandAsync(sendCmd, msgId))
-                    return null;
-
-                if (idWaitCommand.Task.Wait(timeout, token))
+                    isTimeoutEx = false;
+                else if (idWaitCommand.Task.Wait(timeout, token))
                     return idWaitCommand.Task.Result;
             }
             catch (OperationCanceledException)
             {
+                isTimeoutEx = false;
+            }
+            catch (AggregateException)
+            {
+                // The wait was cancelled because the client process ended.
                 isTimeoutEx = false;
             }
 

@@ -126,8 +126,7 @@ namespace SecurOs.Transport
         }
 
         /// <summary>
-        /// A header whose first word is nonzero ends the read loop through the generic catch,
-        /// without a disconnect.
+        /// A header whose first word is nonzero ends the read loop, which then disconnects.
         /// </summary>
         private static int AnalyzeHeader(byte[] header)
         {
@@ -196,15 +195,12 @@ namespace SecurOs.Transport
 
                     OnMsg?.Invoke(this, body); // hand it off to the registered receiver
                 }
-                catch (IOException) // the pipe was closed
+                catch (Exception) // the pipe was closed, or a bad header or a handler failed
                 {
-                    // Only a closed pipe clears the connected state. A nonzero header or a handler
-                    // exception ends the loop and leaves IsHostConnected true.
-                    DisconnectFromHost(false);
-                    break;
-                }
-                catch (Exception) // some other problem reading the pipe
-                {
+                    // Any failure clears the connected state, so the next send connects again; a
+                    // reader whose pipe was already replaced leaves the new one alone.
+                    if (_pipe == pipe)
+                        DisconnectFromHost(false);
                     break;
                 }
             }

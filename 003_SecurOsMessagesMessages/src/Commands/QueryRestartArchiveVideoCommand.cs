@@ -39,9 +39,7 @@ namespace SecurOs.Messages.Messages.Commands
 		{
 			get
 			{
-				// Read as a non-nullable DateTime, so it yields DateTime.MinValue rather than null
-				// when the value is missing.
-				return CommandsHelper.GetParamValue<DateTime>(CommandParams["StartTime"]);
+				return CommandsHelper.GetParamValue<DateTime?>(CommandParams["StartTime"]);
 			}
 		}
 		public int? WindowIndex

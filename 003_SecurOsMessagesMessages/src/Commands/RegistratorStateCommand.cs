@@ -18,9 +18,7 @@ namespace SecurOs.Messages.Messages.Commands
 		{
 			get
 			{
-				// The bool is read as non-nullable and then widened, so this property is false,
-				// not null, when the value is absent or of another type.
-				return CommandsHelper.GetParamValue<bool>(CommandParams["Connected"]);
+				return CommandsHelper.GetParamValue<bool?>(CommandParams["Connected"]);
 			}
 		}
 		public string RegistratorIP

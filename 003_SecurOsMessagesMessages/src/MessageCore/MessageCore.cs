@@ -59,9 +59,9 @@ namespace SecurOs.Messages.Messages.MessageCore
                 // GetMessageCore(string) also reads with. Attribute changes on this class
                 // therefore affect both directions at once.
                 MessageHelper.sr.Serialize(memoryStream, this);
-                // GetMessageCore(string) turns the text back into bytes with Encoding.Default, so
-                // the encoding here and there must change together.
-                result = Encoding.Default.GetString(memoryStream.ToArray());
+                // The serializer writes UTF-8, which GetMessageCore(string) turns the text back
+                // into, so the encoding here and there must change together.
+                result = Encoding.UTF8.GetString(memoryStream.ToArray());
             }
 
             return result;
