@@ -20,6 +20,9 @@ namespace SecurOs.Tests
             var remembered = new WindowsList();
             remembered.RemoveAll();
             remembered.Add("127.0.0.1", 1, new StoredWindow { CameraIndex = 1, Type = StoredWindowType.Live });
+            // The client runs where the system code page is not UTF-8; the messages still carry Cyrillic whole.
+            var locale = Environment.GetEnvironmentVariable("LC_ALL");
+            Environment.SetEnvironmentVariable("LC_ALL", "C");
 
             using (var server = new VideoServerProcess())
             using (var host = new DriverTestHost(false, file => server.Configure(DriverTestHost.Find(file, 2))))
@@ -45,7 +48,7 @@ namespace SecurOs.Tests
                 {
                     // D4: the client is started and connected, and the remembered window reopened.
                     Seen("driver connected");
-                    Seen("received ViewWindowVideo CameraIndex=1");
+                    Assert.Contains("CameraName=Камера 1", Seen("received ViewWindowVideo CameraIndex=1"));
                     Seen("rtp 1 start rtsp://127.0.0.1:18554/live/1");
 
                     // D5: live video and archive with their URLs; D8: the archive's intervals from the server.
@@ -98,12 +101,38 @@ namespace SecurOs.Tests
                 {
                     driver.ExitDevices();
                     driver.Done();
+                    Environment.SetEnvironmentVariable("LC_ALL", locale);
                 }
 
                 // D4, M5: the driver's stop closes the client's pipe, and the client ends by itself.
                 Seen("driver disconnected");
                 var client = host.ClientProcess();
                 Assert.True(client == null || client.WaitForExit(15000));
+            }
+        }
+
+        [Fact]
+        public void ACallThatTheEndedClientLeavesUnansweredGetsNoAnswer()
+        {
+            using (var host = new DriverTestHost(false, file => DriverTestHost.Find(file, 2).Active = false))
+            {
+                var driver = new IntDrvClass(1, 0, host.Core);
+                driver.LoadDevices();
+                try
+                {
+                    VideoServerProcess.Until(() => File.ReadAllLines(host.ClientLog).FirstOrDefault(x => x == "driver connected"), 40000);
+                    var client = host.ClientProcess();
+                    Process.Start("kill", $"-STOP {client.Id}").WaitForExit();
+                    var closing = System.Threading.Tasks.Task.Factory.StartNew(driver.CloseAll, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+                    System.Threading.Thread.Sleep(500);
+                    client.Kill();
+                    Assert.True(closing.Wait(8000));
+                }
+                finally
+                {
+                    driver.ExitDevices();
+                    driver.Done();
+                }
             }
         }
     }
