@@ -133,7 +133,8 @@ namespace SecurOs.Tests
         {
             var firings = new System.Collections.Concurrent.BlockingCollection<int>();
             IntervalTimer timer = null;
-            timer = new IntervalTimer(() => { firings.Add(0); if (firings.Count == 1) timer.ChangeInterval(50); });
+            var count = 0;
+            timer = new IntervalTimer(() => { if (System.Threading.Interlocked.Increment(ref count) == 1) timer.ChangeInterval(50); firings.Add(0); });
             timer.Start(10);
             Assert.True(firings.TryTake(out _, 3000) && firings.TryTake(out _, 3000));
 

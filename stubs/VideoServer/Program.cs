@@ -1,7 +1,7 @@
 // Stand-in for the video server: the HTTP API, the archive info and the event WebSocket that the driver uses.
 //   dotnet VideoServer.dll [DATA_FILE] [--api PORT] [--socket PORT] [--http PORT]
 // It listens on 127.0.0.1 and prints what it does. Events typed on stdin go to every WebSocket subscriber
-// whose rules match: ATTACH 1 | DETACH 1 | MD_START 2 | VCA_EVENT 1 lineCross [TEXT] | CAR_LP_RECOGNIZED 1 A123BC 1
+// whose rules match: ATTACH 1 | DETACH 1 | MD_START 2 | VCA_EVENT 1 crossCounter [TEXT] | CAR_LP_RECOGNIZED 1 A123BC 1
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -133,8 +133,7 @@ namespace SecurOs.Client
                 // at the server level.
                 if (CameraEventList.Contains(inputMessage.Command.Commands))
                 {
-                    // A missing or non-numeric CameraIndex throws, and the empty catch below
-                    // swallows it.
+                    // A missing or non-numeric CameraIndex throws, and the catch below logs it.
                     int camIndex = int.Parse(inputMessage.Command.CommandParams["CameraIndex"].ToString());
                     var cam = dev.GetUsedCam(camIndex);
                     if (cam == null)
@@ -151,8 +150,9 @@ namespace SecurOs.Client
                     ProcessDvrMessage(inputMessage.Command, dev);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.WriteEntry(e.Message + "\n" + e.StackTrace + "\n" + e.InnerException, LoggerMsgLevel.Release);
             }
         }
 

@@ -150,7 +150,7 @@ namespace SecurOs.Client
         /// </summary>
         public async Task<byte[]> GetArchiveImage(string host, int port, int camInput, DateTime imageDateTime, CancellationToken token)
         {
-            var cancellationTokenSource = new CancellationTokenSource(12000);
+            using var cancellationTokenSource = new CancellationTokenSource(12000);
 
             string url = $"http://{host}:{port}/api/v2/cameras/" +
                          $"{camInput}/" +
@@ -186,7 +186,7 @@ namespace SecurOs.Client
         /// </summary>
         public async Task<bool> SendStartPreRecord(string host, int port, int camIndex, int PreRecordFragmentTime, CancellationToken token)
         {
-            string preRecTime = (DateTime.Now - TimeSpan.FromSeconds(PreRecordFragmentTime)).ToString("yyyy-MM-ddTHH:mm:ss");
+            string preRecTime = (DateTime.Now - TimeSpan.FromSeconds(PreRecordFragmentTime)).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             string uri = $"http://{host}:{port}/api/v1/cameras/{camIndex}/recording/rec_rollback?rollback_time_abs={preRecTime}";
             string result = await PostAsync(uri, null, token).ConfigureAwait(false);
 

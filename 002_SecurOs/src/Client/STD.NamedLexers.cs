@@ -105,6 +105,7 @@ namespace SecurOs.Client
             }
             catch (Exception e)
             {
+                (e.Message + e.StackTrace + e.InnerException).SendDebugMessage();
             }
         }
 
@@ -291,10 +292,9 @@ namespace SecurOs.Client
             {
                 // The field is cleared before Cancel so that code woken by the cancellation sees
                 // no running stream.
-                var cts = this._eventsCts;
-                this._eventsCts = null;
+                var cts = Interlocked.Exchange(ref this._eventsCts, null);
                 cts?.Cancel();
-                cts.Dispose();
+                cts?.Dispose();
             }
         }
 
@@ -535,6 +535,10 @@ namespace SecurOs.Client
                 }
                 catch (OperationCanceledException e)
                 {
+                    // A shutdown leaves without marking the server down; a timed-out request
+                    // counts as a lost link.
+                    if (token.IsCancellationRequested)
+                        return;
                     break;
                 }
                 catch (Exception e)

@@ -46,10 +46,10 @@ namespace SecurOs.Client
 
         public static void CheckSocket(string host, int socketPort, int timeoutSec = 5)
         {
-            var s = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
             // IPAddress.Parse accepts only a literal IP, so a host name throws here before any
-            // connection attempt.
+            // socket is made.
             System.Net.IPEndPoint ipep = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(host), socketPort);
+            var s = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
 
             try
             {

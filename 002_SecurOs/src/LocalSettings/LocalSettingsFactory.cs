@@ -31,13 +31,15 @@ namespace SecurOs.LocalSettings
 
                 lock (SettingsLockObj)
 			    {
-			        // Any parse or read error falls to the catch below and returns defaults
-			        // without logging.
+			        // Any parse or read error falls to the catch below, which logs it and returns
+			        // defaults.
 			        return JObject.Parse(File.ReadAllText(FileSettingsPath)).ToObject<DriverSettings>();
 			    }
 			}
-			catch
+			catch (System.Exception ex)
 			{
+				(ex.Message + ex.StackTrace + ex.InnerException).SendDebugMessage();
+				Logger.WriteEntry(ex.Message + "\n" + ex.StackTrace + "\n" + ex.InnerException, LoggerMsgLevel.Release);
 				return new DriverSettings();
 			}
 		}

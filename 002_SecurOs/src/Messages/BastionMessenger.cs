@@ -93,9 +93,10 @@ namespace SecurOs.Messages
                     Utils.SendDebugMessage(message.ToString(device.Name), (ESProm.Addons.NDebug.Common.NDebugColor)6);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Ни куды не кидаем отсюда
+                Logger.WriteEntry(ex.Message + ex.StackTrace + ex.InnerException, LoggerMsgLevel.Release);
             }
         }
         
