@@ -95,7 +95,7 @@ namespace SecurOs
                             switch (aActionCode)
                             {
                                 //показать страницу подключения к серверу видеоаналитики
-                                case (int) DvrActionCode.UserAction:
+                                case DvrActionCode.UserAction:
                                     _intDrvClass.UserActionExecute(aDevice, int.Parse(AParamValue));
                                     break;
                             }
@@ -120,7 +120,7 @@ namespace SecurOs
                 return;
             switch (aActionCode)
             {
-                case (int) CamActionCode.SelectCam:
+                case CamActionCode.SelectCam:
                     var ibcore = OwnerClass.Core as IBCore;
                     // Video is not shown while a modal form is open or the application is
                     // minimised.
@@ -128,28 +128,28 @@ namespace SecurOs
                         _intDrvClass.ShowVideo(aDevice, isReaction);
                     break;
                 //запускаем воспроизведение видеопотока с камеры в течении определённого времени в канале {p0}
-                case (int) CamActionCode.ShowArchive:
+                case CamActionCode.ShowArchive:
                     // A null parameter plays from the current time; otherwise the text must match
                     // "d.MM.yyyy H:m:s".
                     var dtVal = paramValue == null ? DateTime.Now : _intDrvClass.DateTimeFromString(paramValue, "d.MM.yyyy H:m:s");
                     _intDrvClass.PlayArchive(aDevice, dtVal);
                     break;
-                case (int) CamActionCode.ShowPtz:
+                case CamActionCode.ShowPtz:
                     _intDrvClass.ShowPtz(aDevice);
                     break;
-                case (int) CamActionCode.CallPtz:
+                case CamActionCode.CallPtz:
                     // paramValue must parse as an integer; otherwise the exception reaches the
                     // handler in ControlDevice.
                     _intDrvClass.CallPtz(aDevice, int.Parse(paramValue), 60);
                     break;
                 //фиксируем отрезок видео с камеры в течении определённого времени в архиве в канале {p0}
-                case (int)CamActionCode.RecordFragment:
+                case CamActionCode.RecordFragment:
                     _intDrvClass.RecordFragment(aDevice);
                     break;
-                case (int) CamActionCode.StartRecord:
+                case CamActionCode.StartRecord:
                     _intDrvClass.StartRecord(aDevice);
                     break;
-                case (int) CamActionCode.StopRecord:
+                case CamActionCode.StopRecord:
                     _intDrvClass.StopRecord(aDevice);
                     break;
             }
@@ -160,20 +160,20 @@ namespace SecurOs
             switch (aActionCode)
             {
                 //конфигурация модуля
-                case (int) DriverActionCode.ShowConfig:
+                case DriverActionCode.ShowConfig:
                     _intDrvClass.ShowConfig();
                     break;
                 //все объекты модуля
-                case (int) DriverActionCode.ShowAll:
+                case DriverActionCode.ShowAll:
                     // Both exceptions are caught and logged by ControlDevice.
                     throw new NotImplementedException("DriverActionCode.ShowAll");
-                case (int) DriverActionCode.SelectAll:
+                case DriverActionCode.SelectAll:
                     throw new NotImplementedException("DriverActionCode.SelectAll");
-                case (int) DriverActionCode.CloseAll:
+                case DriverActionCode.CloseAll:
                     _intDrvClass.CloseAll();
                     break;
                 //showTime - временной код (для архива) p0
-                case (int) DriverActionCode.PlayArchive:
+                case DriverActionCode.PlayArchive:
                     _intDrvClass.PlayArchive(paramValue);
                     break;
             }

@@ -39,7 +39,7 @@ namespace SecurOs
         public static void Reg(Type t)
         {
             Registry.ClassesRoot.CreateSubKey(string.Format("CLSID\\{0:B}\\Implemented Categories\\{1:B}",
-                (Guid)typeof(DriverInfo).GUID, (Guid)typeof(IBCustomDeviceClass).GUID))?.Dispose();
+                typeof(DriverInfo).GUID, typeof(IBCustomDeviceClass).GUID))?.Dispose();
         }
 
         /// <summary>

@@ -84,7 +84,7 @@ namespace SecurOs
                             switch (aActionCode)
                             {
                                 //показать страницу подключения к серверу видеоаналитики
-                                case (int) DvrActionCode.UserAction:
+                                case DvrActionCode.UserAction:
                                     _intDrvClass.UserActionExecute(aDevice, int.Parse(AParamValue));
                                     break;
                             }
@@ -110,33 +110,33 @@ namespace SecurOs
                 return;
             switch (aActionCode)
             {
-                case (int) CamActionCode.SelectCam:
+                case CamActionCode.SelectCam:
                     var ibcore = OwnerClass.Core as IBCore;
                     if (!ibcore.AppEnviron.HaveModalForm && !ibcore.AppEnviron.AppMinimized && cameraLicense)
                         _intDrvClass.ShowVideo(aDevice, isReaction);
                     break;
                 //запускаем воспроизведение видеопотока с камеры в течении определённого времени в канале {p0}
-                case (int) CamActionCode.ShowArchive:
+                case CamActionCode.ShowArchive:
                     // A null parameter means the current time; otherwise the text must match
                     // "d.MM.yyyy H:m:s".
                     var dtVal = paramValue == null ? DateTime.Now : _intDrvClass.DateTimeFromString(paramValue, "d.MM.yyyy H:m:s");
                     _intDrvClass.PlayArchive(aDevice, dtVal);
                     break;
-                case (int) CamActionCode.ShowPtz:
+                case CamActionCode.ShowPtz:
                     _intDrvClass.ShowPtz(aDevice);
                     break;
-                case (int) CamActionCode.CallPtz:
+                case CamActionCode.CallPtz:
                     // paramValue must parse as an integer.
                     _intDrvClass.CallPtz(aDevice, int.Parse(paramValue), 60);
                     break;
                 //фиксируем отрезок видео с камеры в течении определённого времени в архиве в канале {p0}
-                case (int)CamActionCode.RecordFragment:
+                case CamActionCode.RecordFragment:
                     _intDrvClass.RecordFragment(aDevice);
                     break;
-                case (int) CamActionCode.StartRecord:
+                case CamActionCode.StartRecord:
                     _intDrvClass.StartRecord(aDevice);
                     break;
-                case (int) CamActionCode.StopRecord:
+                case CamActionCode.StopRecord:
                     _intDrvClass.StopRecord(aDevice);
                     break;
             }
@@ -151,10 +151,10 @@ namespace SecurOs
             Utils.SendDebugMessage("DriverActionExecute",NDebugColor.DarkGoldenrod);
             switch (aActionCode)
             {
-                case (int) DriverActionCode.CloseAll:
+                case DriverActionCode.CloseAll:
                     _intDrvClass.CloseAll();
                     break;
-                case (int) DriverActionCode.PlayArchive:
+                case DriverActionCode.PlayArchive:
                     _intDrvClass.PlayArchive(paramValue);
                     break;
             }

@@ -18,32 +18,32 @@ namespace SecurOs.Messages
             {
                 #region server
                 //0
-                new DeviceMessageInfo(26, 1, "Отключен", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 1, "Отключен", DeviceMessageKind.State),
                 //1
-                new DeviceMessageInfo(26, 2, "Подключение...", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 2, "Подключение...", DeviceMessageKind.State),
                 //2
-                new DeviceMessageInfo(26, 3, "Подключен", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 3, "Подключен", DeviceMessageKind.State),
                 //3
-                new DeviceMessageInfo(26, 4, "Нарушение связи!", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 4, "Нарушение связи!", DeviceMessageKind.State),
                 //4
-                new DeviceMessageInfo(26, 5, "Ошибка подключения!", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 5, "Ошибка подключения!", DeviceMessageKind.State),
                 //5
-                new DeviceMessageInfo(26, 6, "Отключение...", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 6, "Отключение...", DeviceMessageKind.State),
                 //6
-                new DeviceMessageInfo(26, 7, "Неверное имя пользователя или пароль!", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Server, 7, "Неверное имя пользователя или пароль!", DeviceMessageKind.State),
                 #endregion
 
                 #region camera
                 //0
-                new DeviceMessageInfo(1, 0, "Нормальное состояние.", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Camera, CamMsgCode.Normal, "Нормальное состояние.", DeviceMessageKind.State),
                 //1
-                new DeviceMessageInfo(1, 1, "Зафиксировано движение!", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Camera, CamMsgCode.Motion, "Зафиксировано движение!", DeviceMessageKind.State),
                 //2
-                new DeviceMessageInfo(1, 2, "Отсутствие видеосигнала!", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Camera, CamMsgCode.VideoLost, "Отсутствие видеосигнала!", DeviceMessageKind.State),
                 //3
-                new DeviceMessageInfo(1, 3, "Восстановление видеосигнала.", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Camera, CamMsgCode.VideoRestore, "Восстановление видеосигнала.", DeviceMessageKind.State),
                 //4
-                new DeviceMessageInfo(1, 4, "Недоступно.", DeviceMessageKind.State),
+                new DeviceMessageInfo(DevTypeCode.Camera, CamMsgCode.Unknown, "Недоступно.", DeviceMessageKind.State),
                 #endregion
             };
 
@@ -62,7 +62,7 @@ namespace SecurOs.Messages
                 switch ((RegistratorState) state)
                 {
                     case RegistratorState.Disconnect:
-                        // Index 0 is the first server entry, the one with code pair 26, 1.
+                        // Index 0 is the first server entry, the one with message code 1.
                         return MsgInfoList[0];
                     case RegistratorState.Connecting:
                         return MsgInfoList[1];
@@ -113,39 +113,39 @@ namespace SecurOs.Messages
             switch (eventType)
             {
                 case AnalyticEventType.CrossLine:
-                    return new DeviceMessageInfo(1, 26, "Зафиксировано пересечение линии",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 26, "Зафиксировано пересечение линии",
                         DeviceMessageKind.Analytic) {Image = image};
                 case AnalyticEventType.WrongDirection:
-                    return new DeviceMessageInfo(1, 53, "Зафиксировано движение в запрещенном направлении",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 53, "Зафиксировано движение в запрещенном направлении",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.Dwelling:
-                    return new DeviceMessageInfo(1, 47, "Зафиксировано пребывание в зоне",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 47, "Зафиксировано пребывание в зоне",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.Crowd:
-                    return new DeviceMessageInfo(1, 32, "Сработал детектор толпы",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 32, "Сработал детектор толпы",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.Running:
-                    return new DeviceMessageInfo(1, 48, "Сработал детектор бега",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 48, "Сработал детектор бега",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.LeftObject:
-                    return new DeviceMessageInfo(1, 31, "Сработал детектор оставленных предметов",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 31, "Сработал детектор оставленных предметов",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.RemovedObject:
-                    return new DeviceMessageInfo(1, 49, "Сработал детектор унесенных предметов",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 49, "Сработал детектор унесенных предметов",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.Intrusion:
-                    return new DeviceMessageInfo(1, 29, "Зафиксировано появление в зоне",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 29, "Зафиксировано появление в зоне",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.Smoke:
-                    return new DeviceMessageInfo(1, 50, "Сработал детектор дыма",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 50, "Сработал детектор дыма",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.Loitering:
-                    return new DeviceMessageInfo(1, 51, "Сработал детектор праздношатания",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 51, "Сработал детектор праздношатания",
                         DeviceMessageKind.Analytic) { Image = image };
                 case AnalyticEventType.CounterObject:
                     // The text keeps the %nb placeholder, so whoever receives the message has to
                     // substitute a value before it is shown.
-                    return new DeviceMessageInfo(1, 52, "Сработал счетик объектов. %nb",
+                    return new DeviceMessageInfo(DevTypeCode.Camera, 52, "Сработал счетик объектов. %nb",
                         DeviceMessageKind.Analytic) { Image = image };
                 default:
                     throw new ArgumentOutOfRangeException(nameof(eventType), eventType, null);
@@ -169,98 +169,98 @@ namespace SecurOs.Messages
                     switch (moveDirection)
                     {
                         case TokenRecognizeMoveDirection.UnknownDirect:
-                            return new DeviceMessageInfo(1, 10, "Проезд ТС '%nb'. Направление не определено",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 10, "Проезд ТС '%nb'. Направление не определено",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Entrance:
-                            return new DeviceMessageInfo(1, 11, "Въезд ТС '%nb'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 11, "Въезд ТС '%nb'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Departure:
-                            return new DeviceMessageInfo(1, 12, "Выезд ТС '%nb'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 12, "Выезд ТС '%nb'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.ForbiddenDirection:
-                            return new DeviceMessageInfo(1, 13, "Движение в запрещенном направлении ТС '%nb'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 13, "Движение в запрещенном направлении ТС '%nb'",
                                 DeviceMessageKind.Number) { Image = image };
                         default:
                             throw new ArgumentOutOfRangeException(nameof(moveDirection), moveDirection, null);
                     }
 
-                case TokenRecognizeStatus.Status1:
+                case TokenRecognizeStatus.AccessAllowed:
                     switch (moveDirection)
                     {
                         case TokenRecognizeMoveDirection.UnknownDirect:
-                            return new DeviceMessageInfo(1, 55,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 55,
                                 "Проезд ТС '%nb' со статусом 'Допуск разрешен'. Направление не определено",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Entrance:
-                            return new DeviceMessageInfo(1, 56, "Въезд ТС '%nb' со статусом 'Допуск разрешен'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 56, "Въезд ТС '%nb' со статусом 'Допуск разрешен'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Departure:
-                            return new DeviceMessageInfo(1, 57, "Выезд ТС '%nb' со статусом 'Допуск разрешен'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 57, "Выезд ТС '%nb' со статусом 'Допуск разрешен'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.ForbiddenDirection:
-                            return new DeviceMessageInfo(1, 58,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 58,
                                 "Движение в запрещенном направлении ТС '%nb'. Статус 'Допуск разрешен'",
                                 DeviceMessageKind.Number) { Image = image };
                         default:
                             throw new ArgumentOutOfRangeException(nameof(moveDirection), moveDirection, null);
                     }
 
-                case TokenRecognizeStatus.Status2:
+                case TokenRecognizeStatus.AccessWithInspection:
                     switch (moveDirection)
                     {
                         case TokenRecognizeMoveDirection.UnknownDirect:
-                            return new DeviceMessageInfo(1, 59,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 59,
                                 "Проезд ТС '%nb' со статусом 'Допуск с досмотром'. Направление не определено",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Entrance:
-                            return new DeviceMessageInfo(1, 60, "Въезд ТС '%nb' со статусом 'Допуск с досмотром'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 60, "Въезд ТС '%nb' со статусом 'Допуск с досмотром'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Departure:
-                            return new DeviceMessageInfo(1, 61, "Выезд ТС '%nb' со статусом 'Допуск с досмотром'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 61, "Выезд ТС '%nb' со статусом 'Допуск с досмотром'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.ForbiddenDirection:
-                            return new DeviceMessageInfo(1, 62,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 62,
                                 "Движение в запрещенном направлении ТС '%nb'. Статус 'Допуск с досмотром'",
                                 DeviceMessageKind.Number) { Image = image };
                         default:
                             throw new ArgumentOutOfRangeException(nameof(moveDirection), moveDirection, null);
                     }
 
-                case TokenRecognizeStatus.Status3:
+                case TokenRecognizeStatus.Vip:
                     switch (moveDirection)
                     {
                         case TokenRecognizeMoveDirection.UnknownDirect:
-                            return new DeviceMessageInfo(1, 63,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 63,
                                 "Проезд ТС '%nb' со статусом 'VIP персона'. Направление не определено",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Entrance:
-                            return new DeviceMessageInfo(1, 64, "Въезд ТС '%nb' со статусом 'VIP персона'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 64, "Въезд ТС '%nb' со статусом 'VIP персона'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Departure:
-                            return new DeviceMessageInfo(1, 65, "Выезд ТС '%nb' со статусом 'VIP персона'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 65, "Выезд ТС '%nb' со статусом 'VIP персона'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.ForbiddenDirection:
-                            return new DeviceMessageInfo(1, 66,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 66,
                                 "Движение в запрещенном направлении ТС '%nb'. Статус 'VIP персона'",
                                 DeviceMessageKind.Number) { Image = image };
                         default:
                             throw new ArgumentOutOfRangeException(nameof(moveDirection), moveDirection, null);
                     }
-                case TokenRecognizeStatus.Status4:
+                case TokenRecognizeStatus.Blacklist:
                     switch (moveDirection)
                     {
                         case TokenRecognizeMoveDirection.UnknownDirect:
-                            return new DeviceMessageInfo(1, 67,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 67,
                                 "Проезд ТС '%nb' со статусом 'Черный список'. Направление не определено",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Entrance:
-                            return new DeviceMessageInfo(1, 68, "Въезд ТС '%nb' со статусом 'Черный список'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 68, "Въезд ТС '%nb' со статусом 'Черный список'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.Departure:
-                            return new DeviceMessageInfo(1, 69, "Выезд ТС '%nb' со статусом 'Черный список'",
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 69, "Выезд ТС '%nb' со статусом 'Черный список'",
                                 DeviceMessageKind.Number) { Image = image };
                         case TokenRecognizeMoveDirection.ForbiddenDirection:
-                            return new DeviceMessageInfo(1, 70,
+                            return new DeviceMessageInfo(DevTypeCode.Camera, 70,
                                 "Движение в запрещенном направлении ТС '%nb'. Статус 'Черный список'",
                                 DeviceMessageKind.Number) { Image = image };
                         default:

@@ -159,9 +159,8 @@ namespace SecurOs.Models
 
         protected override int GetTypeForNestedDevice()
         {
-            // 37 matches the licence branch in DeviceModel.Create.
-            var type = 37; 
-            return type;
+            // Matches the licence branch in DeviceModel.Create.
+            return DevTypeCode.Virtual1;
         }
     }
 }

@@ -41,9 +41,8 @@ namespace SecurOs.Models
 
         protected override int GetTypeForNestedDevice()
         {
-            // 26 matches the recorder branch in DeviceModel.Create.
-            var type = 26;
-            return type;
+            // Matches the recorder branch in DeviceModel.Create.
+            return DevTypeCode.Server;
         }
 
         public override void UpdateModel(DeviceInfoModel model)

@@ -62,9 +62,8 @@ namespace SecurOs.Models
 
         protected override int GetTypeForNestedDevice()
         {
-            // 1 matches the camera branch in DeviceModel.Create.
-            var type = 1;
-            return type;
+            // Matches the camera branch in DeviceModel.Create.
+            return DevTypeCode.Camera;
         }
 
         public override void UpdateModel(DeviceInfoModel model)
