@@ -102,9 +102,9 @@ namespace SecurOs.Tests
         {
             Assert.Equal(52, DeviceMessageInfoList.GetMsgFor(AnalyticEventType.CounterObject).MessageCode);
             Assert.Equal(11, DeviceMessageInfoList.GetMsgFor(TokenRecognizeMoveDirection.Entrance, TokenRecognizeStatus.Unknown, null).MessageCode);
-            Assert.Equal(70, DeviceMessageInfoList.GetMsgFor(TokenRecognizeMoveDirection.ForbiddenDirection, TokenRecognizeStatus.Status4, null).MessageCode);
-            Assert.Throws<ArgumentOutOfRangeException>(() => DeviceMessageInfoList.GetMsgFor((TokenRecognizeMoveDirection)9, TokenRecognizeStatus.Status1, null));
-            var message = DeviceMessageInfoList.GetMsgFor(TokenRecognizeMoveDirection.Departure, TokenRecognizeStatus.Status1, null);
+            Assert.Equal(70, DeviceMessageInfoList.GetMsgFor(TokenRecognizeMoveDirection.ForbiddenDirection, TokenRecognizeStatus.Blacklist, null).MessageCode);
+            Assert.Throws<ArgumentOutOfRangeException>(() => DeviceMessageInfoList.GetMsgFor((TokenRecognizeMoveDirection)9, TokenRecognizeStatus.AccessAllowed, null));
+            var message = DeviceMessageInfoList.GetMsgFor(TokenRecognizeMoveDirection.Departure, TokenRecognizeStatus.AccessAllowed, null);
             message.Data = "A123BC";
             Assert.EndsWith("Выезд ТС 'A123BC' со статусом 'Допуск разрешен'", message.ToString("Камера"));
         }

@@ -242,26 +242,26 @@ namespace SecurOs
 					_configModelList = this.LoadModelList(out _configDeviceUnknownList);
 				}
 
-				var randomInfoMap = new Dictionary<int, DeviceInfoModel>();
-				var randomModelMap = new Dictionary<int, DeviceModel>();
+				var infoMap = new Dictionary<int, DeviceInfoModel>();
+				var modelMap = new Dictionary<int, DeviceModel>();
 
 				// Map.Add throws on a duplicate positive Sdn, which aborts the whole save before
 				// anything is changed.
-				this.InitSaveDeviceInfoMap(infoModels, ref randomInfoMap);
-				this.InitSaveDeviceModelMap(_configModelList, ref randomModelMap);
+				this.InitSaveDeviceInfoMap(infoModels, ref infoMap);
+				this.InitSaveDeviceModelMap(_configModelList, ref modelMap);
 
 				// Removal runs before apply, so devices missing from the edited tree are dropped
 				// and new ones cannot collide with them.
-				this.RemoveDevicesConfigTreeRecursive(_configModelList, randomInfoMap);
+				this.RemoveDevicesConfigTreeRecursive(_configModelList, infoMap);
 				// A null parent means a new root entry (Sdn < 1) at top level is skipped, because
 				// AddNestedDevice is only called on an existing parent.
-				this.ApplySettingsConfigTreeRecursive(null, infoModels, randomModelMap);
+				this.ApplySettingsConfigTreeRecursive(null, infoModels, modelMap);
 
 				// Every root is marked changed so the core stores the whole list, not just the
 				// touched branches.
 				foreach (var model in _configModelList)
 				{
-					model.SetChangegFlag();
+					model.SetChangedFlag();
 				}
 				this.DeviceManager.SaveLogicDeviceList(_configDeviceUnknownList);
 				
@@ -369,8 +369,7 @@ namespace SecurOs
 		{
 			if (modelList == null) return;
 
-			// The predicate parameter is named info but it is a DeviceModel.
-			foreach (var model in modelList.Where(info => info.SDN > 0))
+			foreach (var model in modelList.Where(x => x.SDN > 0))
 			{
 				map.Add(model.SDN, model);
 				this.InitSaveDeviceModelMap(model.NestedDeviceList, ref map);
@@ -495,9 +494,8 @@ namespace SecurOs
 				return (int)device.DevState;
 			}
 
-			// An unknown SDN gives state 2, the same value the messenger uses for an inactive
-			// icon.
-			return 2;
+			// An unknown SDN gives the same state that the messenger uses for an inactive icon.
+			return DevIconState.Not;
 		}
 
 		/// <summary>
@@ -552,15 +550,15 @@ namespace SecurOs
 			// manual requests still go through.
 			if (this._gui == null || (this._gui.IsConfigOpen & isReaction)) return;
 
-			var archiveCamera = this.GetDeviceBySdn(sdn) as Camera;
-			archiveCamera?.OpenLive(isReaction, true);
+			var camera = this.GetDeviceBySdn(sdn) as Camera;
+			camera?.OpenLive(isReaction, true);
 		}
 
 		public void StartRecord(int sdn)
 		{
 			try
 			{
-				((this.GetDeviceBySdn(sdn) as Camera))?.StartRecord();
+				(this.GetDeviceBySdn(sdn) as Camera)?.StartRecord();
 			}
 			catch (Exception ex)
 			{
@@ -573,7 +571,7 @@ namespace SecurOs
 		{
 			try
 			{
-				((this.GetDeviceBySdn(sdn) as Camera))?.StopRecord();
+				(this.GetDeviceBySdn(sdn) as Camera)?.StopRecord();
 			}
 			catch (Exception ex)
 			{
@@ -679,9 +677,9 @@ namespace SecurOs
 			this._gui.ShowConfig();
 		}
 
-		#region ClientCheckMsmq
+		#region ClientCheck
 
-		private CancellationTokenSource _clientCheckTcs;
+		private CancellationTokenSource _clientCheckCts;
 		private Thread _clientCheckThread;
 		private DrvGui _gui;
 		private ClientHostProxy _clientHostProxy;
@@ -692,37 +690,37 @@ namespace SecurOs
 		/// </summary>
 		private void StartCheckClient()
 		{
-			if (_clientCheckTcs != null)
+			if (_clientCheckCts != null)
 			{
 				return;
 			}
 
 			_clientCheckThread =
-				new Thread(CheckClientRoutine) { Name = "SecurOsMsmqThread" };
+				new Thread(CheckClientRoutine) { Name = "SecurOsClientCheckThread" };
 			_clientCheckThread.SetApartmentState(ApartmentState.MTA);
 
-			_clientCheckTcs = new CancellationTokenSource();
-			_clientCheckThread.Start(_clientCheckTcs.Token);
+			_clientCheckCts = new CancellationTokenSource();
+			_clientCheckThread.Start(_clientCheckCts.Token);
 		}
 
 		private void StopCheckClient()
 		{
-			if (_clientCheckTcs == null)
+			if (_clientCheckCts == null)
 			{
 				return;
 			}
 
 			// The fields are cleared before Join, so a repeated Stop returns at once. The token
 			// source is disposed only after the thread has exited.
-			var tcs = _clientCheckTcs;
+			var cts = _clientCheckCts;
 			var thread = _clientCheckThread;
 			_clientCheckThread = null;
-			_clientCheckTcs = null;
+			_clientCheckCts = null;
 
-			tcs.Cancel();
+			cts.Cancel();
 			thread?.Join();
 
-			tcs.Dispose();
+			cts.Dispose();
 		}
 
 		private void CheckClientRoutine(object state)

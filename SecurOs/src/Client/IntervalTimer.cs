@@ -26,14 +26,14 @@ namespace SecurOs.Client
 
         // Делегат для срабатывания таймера
         internal delegate void OnTime();
-        private OnTime _OnTime;
+        private OnTime _onTime;
 
         /// <summary>
         /// The delegate runs on a thread-pool thread, not on the thread that started the timer.
         /// </summary>
-        public IntervalTimer(OnTime OnTimeDelegate)
+        public IntervalTimer(OnTime onTimeDelegate)
         {
-            _OnTime = OnTimeDelegate;
+            _onTime = onTimeDelegate;
         }
 
         public bool IsRunning { get; private set; }
@@ -73,7 +73,7 @@ namespace SecurOs.Client
             var generation = _generation;
             try
             {
-                _OnTime?.Invoke();
+                _onTime?.Invoke();
             }
             catch (Exception ex)
             {
@@ -117,7 +117,7 @@ namespace SecurOs.Client
         {
             Stop();
             // Dropped so that a callback already in flight finds no delegate to call.
-            _OnTime = null;
+            _onTime = null;
         }
     }
 }

@@ -240,7 +240,7 @@ namespace SecurOs.Client
             {
                 await client.ConnectAsync(new Uri($@"ws://{HostName}:{SocketPort}"), clToken);
 
-                var authReq = new SocketSubscribeRequest1()
+                var authReq = new SocketAuthRequest()
                 {
                     token = tokenInfo?.data?.token,
                     type =  "auth"
@@ -260,7 +260,7 @@ namespace SecurOs.Client
                 rules.Add(new Rule() { action = "EVENT", type = "LPR_CAM_LITE", events = DriverConst.LprCamEventsFilter.ToList()});
 
 
-                var subscribeReq = new SocketSubscribeRequest2()
+                var subscribeReq = new SocketSubscribeRequest()
                 {
                     type = "subscribe",
                     data = new SubscribeBody()
@@ -435,13 +435,13 @@ namespace SecurOs.Client
         /// Builds the XML request that the core's person-info manager answers with a car's status
         /// for a plate number.
         /// </summary>
-        public static System.Xml.Linq.XDocument GetXmlRequestCarStatusByNumber(string carNUmber)
+        public static System.Xml.Linq.XDocument GetXmlRequestCarStatusByNumber(string carNumber)
         {
             var xml = new System.Xml.Linq.XDocument(
                 new System.Xml.Linq.XElement("info_request",
                     new System.Xml.Linq.XAttribute("source", "СarStatisByNum"),
                     new System.Xml.Linq.XElement("params",
-                        new System.Xml.Linq.XAttribute("carNum", carNUmber))));
+                        new System.Xml.Linq.XAttribute("carNum", carNumber))));
 
             return xml;
         }
@@ -793,7 +793,7 @@ namespace SecurOs.Client
                     RegistratorIP = this.HostName,
                     IsSignalLost = isSignalLost
                 };
-            ((InputCommandBase)command).Driver = DriverConst.Driver;
+            command.Driver = DriverConst.Driver;
              this.Messenger.Sender.SendCommandAsync(command);
         }
 
@@ -928,9 +928,9 @@ namespace SecurOs.Client
             return this.RestApi.SendStartRecord(this.HostName, this.Port, camInput, this._connectCts.Token);
         }
 
-        public  Task<Boolean> StartPreRecord(int camInput,int PreRecordFragmentTime)
+        public  Task<Boolean> StartPreRecord(int camInput,int preRecordFragmentTime)
         {
-            return this.RestApi.SendStartPreRecord(this.HostName, this.Port, camInput, PreRecordFragmentTime, this._connectCts.Token);
+            return this.RestApi.SendStartPreRecord(this.HostName, this.Port, camInput, preRecordFragmentTime, this._connectCts.Token);
         }
 
         public Task<Boolean> StopRecord(int camInput)

@@ -40,9 +40,9 @@ namespace SecurOs.Client
             _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
         }
 
-        private async Task<T> PostAsJson<T>(string request, object seriazableData, CancellationToken token)
+        private async Task<T> PostAsJson<T>(string request, object serializableData, CancellationToken token)
         {
-            return await ReadResponse<T>(await _httpClient.PostAsJsonAsync(request, seriazableData, token).ConfigureAwait(false)).ConfigureAwait(false); 
+            return await ReadResponse<T>(await _httpClient.PostAsJsonAsync(request, serializableData, token).ConfigureAwait(false)).ConfigureAwait(false); 
         }
 
         private async Task<string> PostAsync(string request, HttpContent content, CancellationToken token)
@@ -120,9 +120,9 @@ namespace SecurOs.Client
             }
         }
 
-        public Task<SecurosUsersResponse> GetUsersList(string host, int port, CancellationToken token)
+        public Task<SecurOsUsersResponse> GetUsersList(string host, int port, CancellationToken token)
         {
-            return GetAsync<SecurosUsersResponse>($"http://{host}:{port}/api/v1/persons", token);
+            return GetAsync<SecurOsUsersResponse>($"http://{host}:{port}/api/v1/persons", token);
         }
 
         public async Task<List<SecurOsCamera>> GetCamerasList(string host, int port, CancellationToken token)
@@ -141,7 +141,7 @@ namespace SecurOs.Client
             
             var result = await ReadResponse(await _httpClient.GetAsync(url, token));
 
-            return XmlHelper.DeserializeObject<SecurOs.Contracts.ArchiveRecords>(result)?.Archiveinfos;
+            return XmlHelper.DeserializeObject<SecurOs.Contracts.ArchiveRecords>(result)?.ArchiveInfos;
         }
 
         /// <summary>
@@ -184,9 +184,9 @@ namespace SecurOs.Client
         /// The rollback start is the local time minus the pre-record seconds, e.g. 10 s before
         /// 12:00:30 gives 12:00:20.
         /// </summary>
-        public async Task<bool> SendStartPreRecord(string host, int port, int camIndex, int PreRecordFragmentTime, CancellationToken token)
+        public async Task<bool> SendStartPreRecord(string host, int port, int camIndex, int preRecordFragmentTime, CancellationToken token)
         {
-            string preRecTime = (DateTime.Now - TimeSpan.FromSeconds(PreRecordFragmentTime)).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            string preRecTime = (DateTime.Now - TimeSpan.FromSeconds(preRecordFragmentTime)).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             string uri = $"http://{host}:{port}/api/v1/cameras/{camIndex}/recording/rec_rollback?rollback_time_abs={preRecTime}";
             string result = await PostAsync(uri, null, token).ConfigureAwait(false);
 

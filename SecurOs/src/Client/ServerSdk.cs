@@ -27,7 +27,7 @@ namespace SecurOs.Client
                     (string
                         .Compare(
                             WebApi
-                                .GetServerData<SecurosUsersResponse>(
+                                .GetServerData<SecurOsUsersResponse>(
                                     $@"http://{host}:{port}/api/v1/persons",
                                     login, password
                                 )?.status,
@@ -126,7 +126,7 @@ namespace SecurOs.Client
                 $@"http://{host}:{port}/api/v2/cameras/{camInput}/ptz/move" +
                             $@"?pan_speed={vector.PanSpeed}" +
                             $@"&tilt_speed={vector.TiltSpeed}" +
-                            $@"&zoom_speed={vector.ZoomSpeed}&duration=5" + "000",
+                            $@"&zoom_speed={vector.ZoomSpeed}&duration=5000",
                 login, password);
 
             // Success means the word appears anywhere in the response text, not a parsed status

@@ -23,8 +23,8 @@ namespace SecurOs.Client
                 var remoteReq = WebRequest.Create(msgToSend);
                 remoteReq.Credentials = new NetworkCredential(login, password);
                 remoteReq.Method = "PUT";
-                // RESPONSE_WAITE_TIME is 10000 ms, so the request gives up after 10 s.
-                remoteReq.Timeout = RESPONSE_WAITE_TIME;//ms
+                // RESPONSE_WAIT_TIME is 10000 ms, so the request gives up after 10 s.
+                remoteReq.Timeout = RESPONSE_WAIT_TIME;//ms
                 (remoteReq as HttpWebRequest).Accept = "application/json";
                 WebResponse remoteResp = null;
                 try
@@ -150,8 +150,7 @@ namespace SecurOs.Client
                 // A null address gives default(T) instead of an exception.
                 return default(T);
             }
-            var devResp = JsonConvert.DeserializeObject<T>(data);
-            return devResp;
+            return JsonConvert.DeserializeObject<T>(data);
         }
 
         /// <summary>
@@ -161,9 +160,7 @@ namespace SecurOs.Client
         {
             try
             {
-                var devResp = JsonConvert.DeserializeObject<T>(msg);
-                return devResp;
-
+                return JsonConvert.DeserializeObject<T>(msg);
             }
             catch (Exception)
             {
@@ -181,7 +178,7 @@ namespace SecurOs.Client
             }
             var requestData = System.Text.Encoding.UTF8.GetBytes(content);
             WebRequest remoteReq = WebRequest.Create(msgToSend);
-            remoteReq.Timeout = RESPONSE_WAITE_TIME;//ms
+            remoteReq.Timeout = RESPONSE_WAIT_TIME;//ms
             remoteReq.Method = method;
             (remoteReq as HttpWebRequest).Accept = "application/json";
             remoteReq.Credentials = new NetworkCredential(login, password);
@@ -254,7 +251,7 @@ namespace SecurOs.Client
             WebRequest remoteReq = WebRequest.Create(msgToSend);
             if (useTimeout)
             {
-                remoteReq.Timeout = RESPONSE_WAITE_TIME;//ms
+                remoteReq.Timeout = RESPONSE_WAIT_TIME;//ms
 
             }
 
@@ -309,6 +306,6 @@ namespace SecurOs.Client
         /// <summary>
         /// Timeout in milliseconds, shared by every request in this class.
         /// </summary>
-        private static int RESPONSE_WAITE_TIME = 10000; //10s
+        private static int RESPONSE_WAIT_TIME = 10000; //10s
     }
 }

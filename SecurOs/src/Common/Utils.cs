@@ -201,14 +201,14 @@ namespace SecurOs.Common
             using System.Drawing.Image image = ByteArrayToImage(imageArray);
             var imageCodecInfos = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();
 
-            var jgpEncoder = imageCodecInfos.LastOrDefault(e => e.MimeType == "image/jpeg");
+            var jpegEncoder = imageCodecInfos.LastOrDefault(e => e.MimeType == "image/jpeg");
 
             int qualityVal = NormalizeBound(quality, 1, 100);
-            var myEncoderParameters = new System.Drawing.Imaging.EncoderParameters { Param = { [0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)qualityVal) } };
+            var encoderParameters = new System.Drawing.Imaging.EncoderParameters { Param = { [0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)qualityVal) } };
 
             using (MemoryStream ms = new MemoryStream())
             {
-                image.Save(ms, jgpEncoder, myEncoderParameters);
+                image.Save(ms, jpegEncoder, encoderParameters);
                 return ms.ToArray();
             }
         }
@@ -218,7 +218,7 @@ namespace SecurOs.Common
         /// </summary>
         public static int NormalizeBound(this int value, int min, int max)
         {
-            return value < min ? (min) : (value > max ? max : value);
+            return value < min ? min : (value > max ? max : value);
         }
 
         public static T DeserializeFromStream<T>(Stream stream)
@@ -237,8 +237,6 @@ namespace SecurOs.Common
         /// </summary>
         public static T DeserializeFromStream<T>(Stream stream, out string msg)
         {
-            var serializer = new JsonSerializer();
-
             msg = StreamToText(stream);
             return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(msg);
         }

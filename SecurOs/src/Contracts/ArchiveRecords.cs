@@ -26,7 +26,7 @@ namespace SecurOs.Contracts
     public class ArchiveRecords
     {
         [XmlElement(ElementName = "archive-info")]
-        public List<ArchiveRecordInfo> Archiveinfos { get; set; }
+        public List<ArchiveRecordInfo> ArchiveInfos { get; set; }
     }
 
 }

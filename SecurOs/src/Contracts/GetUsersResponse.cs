@@ -17,7 +17,7 @@ namespace SecurOs.Contracts
     /// <summary>
     /// Users list response from the server.
     /// </summary>
-    public class SecurosUsersResponse
+    public class SecurOsUsersResponse
     {
         public List<SecurOsUser> data { get; set; }
         public string status { get; set; }

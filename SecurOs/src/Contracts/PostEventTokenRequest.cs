@@ -4,7 +4,7 @@ namespace SecurOs.Contracts
     /// <summary>
     /// First subscription message, carrying the token.
     /// </summary>
-    public class SocketSubscribeRequest1
+    public class SocketAuthRequest
     {
         public string type { get; set; }
 
@@ -39,7 +39,7 @@ namespace SecurOs.Contracts
     /// <summary>
     /// Second subscription message carrying the rule changes; id is set by the sender.
     /// </summary>
-    public class SocketSubscribeRequest2
+    public class SocketSubscribeRequest
     {
         public string type { get; set; }
         public int id{ get; set; }

@@ -77,12 +77,11 @@ namespace SecurOs.Messages
                 {
                     switch (subDevice.DevType)
                     {
-                        // Device type 1 is handled as a camera and 26 as a recorder. Other types
-                        // are ignored.
-                        case 1:
+                        // Other device types are ignored.
+                        case DevTypeCode.Camera:
                             this.ProcessCameraMsg(subDevice, message);
                             break;
-                        case 26:
+                        case DevTypeCode.Server:
                             this.ProcessMessage(subDevice, message);
                             this.RecursiveInitDevStates(subDevice);
                             break;
@@ -111,13 +110,13 @@ namespace SecurOs.Messages
             {
                 switch (message.MessageCode)
                 {
-                    // Code 0 sets icon state 1 and code 4 sets icon state 3. Other codes are
-                    // raised as events and the icon is reset.
-                    case 0:
-                        deviceState = 1;
+                    // Normal and Unknown only set the icon. Other codes are raised as events and
+                    // the icon is reset.
+                    case CamMsgCode.Normal:
+                        deviceState = DevIconState.Normal;
                         break;
-                    case 4:
-                        deviceState = 3;
+                    case CamMsgCode.Unknown:
+                        deviceState = DevIconState.NotActive;
                         break;
                     default:
                         this.ProcessMessage(subDevice, message);
@@ -129,8 +128,8 @@ namespace SecurOs.Messages
             }
             else
             {
-                // Unlicensed messages only set the icon to 2 and raise no event.
-                deviceState = 2;
+                // Unlicensed messages only set the icon to Not and raise no event.
+                deviceState = DevIconState.Not;
             }
 
             subDevice.State = deviceState;
@@ -147,12 +146,12 @@ namespace SecurOs.Messages
             msgRecord.Time = message.Time;
             msgRecord.DetectedStr = message.Data;
             
-            var message1 = ((IBSubDevice3)subDevice).DevType.Messages.MessageByCode(msgRecord.Code);
-            if (message1 != null)
+            var typeMessage = ((IBSubDevice3)subDevice).DevType.Messages.MessageByCode(msgRecord.Code);
+            if (typeMessage != null)
             {
                 // The extended state is recorded with local time, while the record keeps the event
                 // time from the message.
-                var state = ((IBSubDeviceExtendedState)subDevice).AddState(message1.NewState, DateTime.Now);
+                var state = ((IBSubDeviceExtendedState)subDevice).AddState(typeMessage.NewState, DateTime.Now);
                 msgRecord.State = state;
             }
 
@@ -227,16 +226,16 @@ namespace SecurOs.Messages
         {
             if (device == null) return;
 
-            int state = 2;
-            // Licensed devices show their live state, or 2 if the driver does not know them.
-            // Unlicensed devices always show 2.
+            int state = DevIconState.Not;
+            // Licensed devices show their live state, or Not if the driver does not know them.
+            // Unlicensed devices always show Not.
             if (device.IsLicensing)
             {
                 state = _intDrv.GetDeviceStateBySdn(device.SDN);
             }
-            else if (device.DevType == 1)
+            else if (device.DevType == DevTypeCode.Camera)
             {
-                state = 2;
+                state = DevIconState.Not;
             }
 
             device.State = state;
@@ -255,7 +254,7 @@ namespace SecurOs.Messages
             var subDevice = _core.DeviceManager.GetSubDeviceBySdn(device.SDN);
             if (subDevice == null) return;
 
-            var state = 2;
+            var state = DevIconState.Not;
             if (subDevice.IsLicensing)
             {
                 state = (int)device.DevState;

@@ -11,23 +11,23 @@ namespace SecurOs.Messages
         Unknown = 0,
 
         /// <summary>
-        /// Статус 1.
+        /// Допуск разрешен.
         /// </summary>
-        Status1 = 1,
+        AccessAllowed = 1,
 
         /// <summary>
-        /// Статус 2.
+        /// Допуск с досмотром.
         /// </summary>
-        Status2 = 2,
+        AccessWithInspection = 2,
 
         /// <summary>
-        /// Статус 3.
+        /// VIP персона.
         /// </summary>
-        Status3 = 3,
+        Vip = 3,
 
         /// <summary>
-        /// Статус 4.
+        /// Черный список.
         /// </summary>
-        Status4 = 4,
+        Blacklist = 4,
     }
 }

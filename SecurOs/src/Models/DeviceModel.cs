@@ -13,26 +13,26 @@ namespace SecurOs.Models
     /// </summary>
     public abstract class DeviceModel
     {
-        private List<DeviceModel> _nesteDeviceList;
+        private List<DeviceModel> _nestedDeviceList;
         private IBCore2 _core;
 
         protected abstract int GetTypeForNestedDevice();
 
         /// <summary>
-        /// Device type codes: 0 driver, 26 recorder, 1 camera, 37 licence. Any other code gives
+        /// Device types: driver, server (recorder), camera, Virtual1 (licence). Any other type gives
         /// null, which the parent leaves out of its list.
         /// </summary>
         public static DeviceModel Create(IBSubDevice coreDevice, DeviceModel parent, IBCore2 core)
         {
             switch (coreDevice.DevType)
             {
-                case 0:
+                case DevTypeCode.Driver:
                     return new DriverModel(coreDevice, parent, core);
-                case 26:
+                case DevTypeCode.Server:
                     return new RegistratorModel(coreDevice, parent, core);
-                case 1:
+                case DevTypeCode.Camera:
                     return new CameraModel(coreDevice, parent, core);
-                case 37:
+                case DevTypeCode.Virtual1:
                     return new LicenseModel(coreDevice, parent, core);                
                 default:
                     return null;
@@ -55,12 +55,12 @@ namespace SecurOs.Models
             // for null.
             if (nestedDeviceList.Count == 0)
                 return;
-            _nesteDeviceList = new List<DeviceModel>();
+            _nestedDeviceList = new List<DeviceModel>();
             for (var i = 0; i < nestedDeviceList.Count; i++)
             {
                 var nestedDevice = Create((IBSubDevice)nestedDeviceList[i], this, _core);
                 if (nestedDevice != null)
-                    _nesteDeviceList.Add(nestedDevice);
+                    _nestedDeviceList.Add(nestedDevice);
             }
         }
 
@@ -100,12 +100,12 @@ namespace SecurOs.Models
         /// When there are no children this hands out a new empty list each time, so adding to the
         /// result changes nothing.
         /// </summary>
-        public List<DeviceModel> NestedDeviceList => _nesteDeviceList ?? new List<DeviceModel>();
+        public List<DeviceModel> NestedDeviceList => _nestedDeviceList ?? new List<DeviceModel>();
 
         public void RemoveNestedDevice(DeviceModel device)
         {
             // Throws when the device has never had children, because the list is still null.
-            if (_nesteDeviceList.Remove(device))
+            if (_nestedDeviceList.Remove(device))
                 CoreDevice.RemoveChild(device.CoreDevice);
         }
 
@@ -117,13 +117,13 @@ namespace SecurOs.Models
             PrepareNewNestedCoreDevice(newCoreDevice, model);
             var newDeviceModel = Create(newCoreDevice, this, _core);
             PrepareNewNestedDeviceModel(newDeviceModel, model);
-            (_nesteDeviceList ?? (_nesteDeviceList = new List<DeviceModel>())).Add(newDeviceModel);
+            (_nestedDeviceList ?? (_nestedDeviceList = new List<DeviceModel>())).Add(newDeviceModel);
             return newDeviceModel;
         }
 
         protected virtual void PrepareNewNestedCoreDevice(IBSubDevice device, DeviceInfoModel model)
         {
-            device.SetInternaType(model.GetInternalType());
+            device.SetInternalType(model.GetInternalType());
         }
 
         protected virtual void PrepareNewNestedDeviceModel(DeviceModel deviceModel, DeviceInfoModel model)
@@ -140,7 +140,7 @@ namespace SecurOs.Models
 
         public virtual uint GetLicenseId() => 0;
 
-        public bool HasNestedDevice => _nesteDeviceList != null && _nesteDeviceList.Count != 0;
+        public bool HasNestedDevice => _nestedDeviceList != null && _nestedDeviceList.Count != 0;
 
         public InternalDevType InternalType
         {
@@ -149,7 +149,7 @@ namespace SecurOs.Models
             set => SpecificParams.WriteInt(nameof(InternalType), (int) value);
         }
 
-        public void SetChangegFlag()
+        public void SetChangedFlag()
         {
             // A new GUID is written each time, so the stored value always changes, even when
             // nothing else did.
@@ -161,9 +161,9 @@ namespace SecurOs.Models
         public bool CheckDeviceLicense()
         {
             // When there is no core or no matching device, the device counts as licensed.
-            var sD = ((IBCore)_core)?.DeviceManager?.GetSubDeviceBySdn(SDN);
-            if (sD == null) return true;
-            return sD.IsLicensing;
+            var subDevice = ((IBCore)_core)?.DeviceManager?.GetSubDeviceBySdn(SDN);
+            if (subDevice == null) return true;
+            return subDevice.IsLicensing;
         }
 
         public virtual void Dispose()
@@ -177,7 +177,7 @@ namespace SecurOs.Models
 
     internal static class IBSubDeviceEx
     {
-        public static void SetInternaType(this IBSubDevice device, InternalDevType devType)
+        public static void SetInternalType(this IBSubDevice device, InternalDevType devType)
         {
             ((IBSpecificParams)device.SpecificParams).WriteInt(nameof(DeviceModel.InternalType), (int) devType);
         }
