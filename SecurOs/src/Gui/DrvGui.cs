@@ -93,14 +93,14 @@ namespace SecurOs.Gui
         public bool IsConfigOpen { get; private set; }
         public void ShowAll(bool visible)
         {
-            var th = new ShowAllCommandInfo() { Visible = visible };
+            var showAllInfo = new ShowAllCommandInfo() { Visible = visible };
             HostProxy.SendMsg(new DataPackage()
             {
                 Type = PackageType.Message,
                 Msg = new Message
                 {
                     Type = GuiMessageType.ShowAll,
-                    Data = JsonConvert.SerializeObject(th)
+                    Data = JsonConvert.SerializeObject(showAllInfo)
                 }
             });
         }
@@ -123,7 +123,7 @@ namespace SecurOs.Gui
         {
             // The main window handle is sent so the GUI process can attach its window to the host
             // application.
-            var th = new PtzViewInfo()
+            var ptzViewInfo = new PtzViewInfo()
             {
                 Handle = _intDrv.Core.AppEnviron.MainWnd,
                 Camera = guiCam
@@ -135,7 +135,7 @@ namespace SecurOs.Gui
                 Msg = new Message
                 {
                     Type = GuiMessageType.ShowPtz,
-                    Data = JsonConvert.SerializeObject(th)
+                    Data = JsonConvert.SerializeObject(ptzViewInfo)
                 }
             });
         }
@@ -156,7 +156,7 @@ namespace SecurOs.Gui
                 // EditedMode false.
                 var isOk = ConfigLockDevices(out _lockId);
              
-                var th = new WindowInfo()
+                var windowInfo = new WindowInfo()
                 {
                     Handle = _intDrv.Core.AppEnviron.MainWnd,
                     EditedMode = isOk
@@ -167,7 +167,7 @@ namespace SecurOs.Gui
                     Msg = new Message
                     {
                         Type = GuiMessageType.GetConfig,
-                        Data = JsonConvert.SerializeObject(th)
+                        Data = JsonConvert.SerializeObject(windowInfo)
 
                     }
                 });
@@ -288,18 +288,14 @@ namespace SecurOs.Gui
                     state = RegistratorState.ServerConnectError;
                 }
                 // Null camera entries from the server are skipped.
-                var guiCams = camInfos?.Where(x => x != null).Select(x =>
+                var guiCams = camInfos?.Where(x => x != null).Select(x => new GuiCamInfo()
                 {
-                    var guiCam = new GuiCamInfo()
-                    {
-                        Input = x.Input,
-                        Name = x.Name,
-                        Connected = x.State.IsConnected(),
-                        Enabled = x.Enabled
-                    };
-                    return guiCam;
+                    Input = x.Input,
+                    Name = x.Name,
+                    Connected = x.State.IsConnected(),
+                    Enabled = x.Enabled
                 }).ToList();
-                var reg = new RegistratorInfo()
+                return new RegistratorInfo()
                 {
                     HostName = info.HostName,
                     Password = info.Password,
@@ -312,7 +308,6 @@ namespace SecurOs.Gui
                     AvailableCams = guiCams,
                     IsActive = info.IsActive
                 };
-                return reg;
             }
             catch (OperationCanceledException)
             {
@@ -474,7 +469,7 @@ namespace SecurOs.Gui
         {
             // Handling runs off the pipe reader thread, because handlers send replies through
             // SendMsg, which waits for an acknowledgement the reader thread must deliver.
-            Task.Run((Action)(() =>
+            Task.Run(() =>
            {
                try
                {
@@ -514,7 +509,7 @@ namespace SecurOs.Gui
                    // message types are silently ignored.
                    Logger.WriteEntry(exception.Message + "\n" + exception.StackTrace + "\n" + exception.InnerException + "\n" + pack?.Msg?.Data, LoggerMsgLevel.Release);
                }
-           }));
+           });
         }
 
     }

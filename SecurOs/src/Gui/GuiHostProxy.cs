@@ -218,11 +218,11 @@ namespace SecurOs.Gui
             {
                 IsHostConnected = true;
                 _pipe = pipe;
-                var baseTh = new Thread(ReadRoutine);
+                var readThread = new Thread(ReadRoutine);
                 // The reader thread must not be STA; it only blocks on pipe reads.
-                baseTh.SetApartmentState(ApartmentState.MTA);
-                baseTh.Name = "ReadPipeGui_thread";
-                baseTh.Start(pipe);
+                readThread.SetApartmentState(ApartmentState.MTA);
+                readThread.Name = "ReadPipeGui_thread";
+                readThread.Start(pipe);
             }
         }
         /// <summary>
@@ -251,7 +251,7 @@ namespace SecurOs.Gui
             using (var output = new MemoryStream())
             {
                 //Заполнить заголовок
-                output.Write(new byte[8], 0, 8);
+                output.Write(new byte[HeaderSize], 0, HeaderSize);
                 //Перевести команду в json
                 var jsonStr = JsonConvert.SerializeObject(message);
                 var msgBytes = Encoding.UTF8.GetBytes(jsonStr);

@@ -249,7 +249,7 @@ namespace SecurOs.Transport
                         // goes on without holding the mutex.
                         mutex.WaitOne(WaitTime - 5000);
                         hostProcess = GetStartedClient(isDriverHost);
-                        _hostProcess = hostProcess ?? CLientStart(isDriverHost);
+                        _hostProcess = hostProcess ?? ClientStart(isDriverHost);
                         if (_hostProcess == null)
                             return false;
                     }
@@ -266,7 +266,7 @@ namespace SecurOs.Transport
             return _hostProcess != null;
         }
 
-        private static Process CLientStart(bool isDriverHost)
+        private static Process ClientStart(bool isDriverHost)
         {
             var args = isDriverHost ? DriverConst.ClientArgsHost : DriverConst.ClientArgsNormal;
             if (File.Exists(DriverConst.ClientFullPath))
