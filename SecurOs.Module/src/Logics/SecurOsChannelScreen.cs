@@ -8,8 +8,8 @@ namespace SecurOs.Module.Logics
 	/// </summary>
 	public class SecurOsChannelScreen : BaseChannelScreen
     {
-        public SecurOsChannelScreen(IChannelInfo ci, int chanelIndex, IDecoderAdapter decoder)
-            : base(ci, chanelIndex)
+        public SecurOsChannelScreen(IChannelInfo ci, int channelIndex, IDecoderAdapter decoder)
+            : base(ci, channelIndex)
         {
             _decoder = decoder;
         }

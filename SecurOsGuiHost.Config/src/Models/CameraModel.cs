@@ -60,8 +60,8 @@ namespace SecurOsGuiHost.Config.Models
 
         protected override int GetTypeCodeForNestedDevice()
         {
-            // 37 is the code of a licence device.
-            return 37;
+            // A licence device has the Virtual1 type.
+            return (int)Icons.DevType.Virtual1;
         }
 
         public override InternalDevType GetInternalDevType()

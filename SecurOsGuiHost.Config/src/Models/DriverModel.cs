@@ -66,7 +66,7 @@ namespace SecurOsGuiHost.Config.Models
                 dvrModel.Name = tempName;
                 return;
             }
-            while ((true))
+            while (true)
             {
                 if (NestedDeviceList.All(x => !string.Equals(x.Name, tempName, StringComparison.OrdinalIgnoreCase)))
                 {
@@ -102,7 +102,7 @@ namespace SecurOsGuiHost.Config.Models
 
         protected override int GetTypeCodeForNestedDevice()
         {
-            return 26;
+            return (int)Icons.DevType.Server;
         }
 
         public override InternalDevType GetInternalDevType()

@@ -72,7 +72,7 @@ namespace SecurOsGuiHost.Config.Models
 
         protected override int GetTypeCodeForNestedDevice()
         {
-            return 1;
+            return (int)Icons.DevType.Camera;
         }
 
         public override InternalDevType GetInternalDevType()
