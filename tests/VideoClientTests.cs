@@ -46,19 +46,19 @@ namespace SecurOs.Tests
                 driver.LoadDevices();
                 try
                 {
-                    // D4: the client is started and connected, and the remembered window reopened.
+                    // The client is started and connected, and the remembered window reopened.
                     Seen("driver connected");
                     Assert.Contains("CameraName=Камера 1", Seen("received ViewWindowVideo CameraIndex=1"));
                     Seen("rtp 1 start rtsp://127.0.0.1:18554/live/1");
 
-                    // D5: live video and archive with their URLs; D8: the archive's intervals from the server.
+                    // Live video and archive with their URLs; the archive's intervals from the server.
                     driver.ShowVideo(5, false);
                     Seen("rtp 2 start rtsp://127.0.0.1:18554/live/2");
                     driver.PlayArchive(3, DateTime.Today.AddMinutes(15));
                     Seen($"start rtsp://127.0.0.1:18554/archive/1?start={today}T00:15:00");
                     Seen("intervals camera 1 of 127.0.0.1: 00:10:00-00:20:00");
 
-                    // M3: the archive window's agent pauses, resumes and estimates the position from its start.
+                    // The archive window's agent pauses, resumes and estimates the position from its start.
                     Type("archive-pause 127.0.0.1 1");
                     Seen("rtp 3 pause");
                     Type("archive-play 127.0.0.1 1");
@@ -66,7 +66,7 @@ namespace SecurOs.Tests
                     Type("archive-frame 127.0.0.1 1");
                     Assert.StartsWith($"position {today} 00:15:0", Seen("position"));
 
-                    // D8: a closed window remembered, kept in the file, then forgotten.
+                    // A closed window remembered, kept in the file, then forgotten.
                     Type("live-close 127.0.0.1 2 true 10 20 300 200");
                     VideoServerProcess.Until(() =>
                     {
@@ -75,7 +75,7 @@ namespace SecurOs.Tests
                         return kept.GetItems("127.0.0.1").FirstOrDefault(x => x.CameraIndex == 2 && x.Left == 10 && x.Width == 300 && x.Height == 200);
                     });
 
-                    // D4: a reload with the client connected: polyscreen settings, the server connect, signal-lost marks.
+                    // A reload with the client connected: polyscreen settings, the server connect, signal-lost marks.
                     driver.ReloadDevices();
                     Seen("received ApplyPolyscreenSettings");
                     Seen("received Connect RegistratorIP=127.0.0.1");
@@ -90,7 +90,7 @@ namespace SecurOs.Tests
                     Type($"restart-archive 127.0.0.1 1 {today}T00:12:00");
                     Assert.Contains($"Url=rtsp://127.0.0.1:18554/archive/1?start={today}T00:12:00", Seen("received RestartArchiveVideo"));
 
-                    // D6: show/hide and close all, which waits for the client's answer.
+                    // Show/hide and close all, which waits for the client's answer.
                     driver.ShowAll(false);
                     Seen("received ShowDriverWindows Visible=False");
                     driver.CloseAll();
@@ -104,7 +104,7 @@ namespace SecurOs.Tests
                     Environment.SetEnvironmentVariable("LC_ALL", locale);
                 }
 
-                // D4, M5: the driver's stop closes the client's pipe, and the client ends by itself.
+                // The driver's stop closes the client's pipe, and the client ends by itself.
                 Seen("driver disconnected");
                 var client = host.ClientProcess();
                 Assert.True(client == null || client.WaitForExit(15000));
