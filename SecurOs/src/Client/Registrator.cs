@@ -30,11 +30,11 @@ namespace SecurOs.Client
     {
         public string HostName { get; set; }
 
-            /// <summary>
-            /// Throws until Initialize has run on an active device and after Done has disposed the
-            /// proxy, so every REST call below depends on that lifetime.
-            /// </summary>
-            public RestApiProxy RestApi
+        /// <summary>
+        /// Throws until Initialize has run on an active device and after Done has disposed the
+        /// proxy, so every REST call below depends on that lifetime.
+        /// </summary>
+        public RestApiProxy RestApi
         {
             get
             {
@@ -427,7 +427,7 @@ namespace SecurOs.Client
                 return;
             }
 
-                 camera.SendBastionAnalyticMsg(eventType, data.time,
+            camera.SendBastionAnalyticMsg(eventType, data.time,
                 eventType == AnalyticEventType.CounterObject ? data.parameters["commentText"] : null);
         }
 
@@ -928,7 +928,7 @@ namespace SecurOs.Client
             return this.RestApi.SendStartRecord(this.HostName, this.Port, camInput, this._connectCts.Token);
         }
 
-        public  Task<Boolean> StartPreRecord(int camInput,int preRecordFragmentTime)
+        public Task<Boolean> StartPreRecord(int camInput, int preRecordFragmentTime)
         {
             return this.RestApi.SendStartPreRecord(this.HostName, this.Port, camInput, preRecordFragmentTime, this._connectCts.Token);
         }
