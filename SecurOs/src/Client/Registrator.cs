@@ -437,13 +437,11 @@ namespace SecurOs.Client
         /// </summary>
         public static System.Xml.Linq.XDocument GetXmlRequestCarStatusByNumber(string carNumber)
         {
-            var xml = new System.Xml.Linq.XDocument(
+            return new System.Xml.Linq.XDocument(
                 new System.Xml.Linq.XElement("info_request",
                     new System.Xml.Linq.XAttribute("source", "СarStatisByNum"),
                     new System.Xml.Linq.XElement("params",
                         new System.Xml.Linq.XAttribute("carNum", carNumber))));
-
-            return xml;
         }
 
         private void ProcessCarRecognitionMsg(SecurOs.Contracts.SocketEventData data)

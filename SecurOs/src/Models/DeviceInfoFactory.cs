@@ -22,7 +22,7 @@ namespace SecurOs.Models
                 {
                     // The children are cast to RegistratorInfoModel, so any other child type under
                     // a driver makes the cast throw.
-                    var model = new DriverInfoModel
+                    return new DriverInfoModel
                     {
                         Name = device.Name,
                         Sdn = device.SDN,
@@ -35,15 +35,13 @@ namespace SecurOs.Models
                         IsExpanded = device.IsExpanded,
                         Nested = device.NestedDeviceList.Select(x => (RegistratorInfoModel)Create(x)).ToList()
                     };
-                    return model;
-
                 },
                 [typeof(RegistratorModel)] = device =>
                 {
                     // The credentials and ports are read from the device's specific params each
                     // time, and fall back to the defaults in RegistratorModel when they are
                     // missing.
-                    var model = new RegistratorInfoModel
+                    return new RegistratorInfoModel
                     {
                         Name = device.Name,
                         Sdn = device.SDN,
@@ -62,13 +60,12 @@ namespace SecurOs.Models
                         IsRecognizeServer = false,
                         Nested = device.NestedDeviceList.Select(x => (CameraInfoModel)Create(x)).ToList()
                     };
-                    return model;
                 },
                 [typeof(CameraModel)] = device =>
                 {
                     // The camera settings are read live through CameraModel, so unset values show
                     // up here as that model's defaults.
-                    var model = new CameraInfoModel
+                    return new CameraInfoModel
                     {
                         Name = device.Name,
                         Sdn = device.SDN,
@@ -93,13 +90,12 @@ namespace SecurOs.Models
                         PreArchiveRecordTime = (device as CameraModel).PreArchiveRecordTime,
                         Nested = device.NestedDeviceList.Select(x => (LicenseInfoModel)Create(x)).ToList()
                     };
-                    return model;
                 },
                 [typeof(LicenseModel)] = device =>
                 {
                     // Licence children are not cast, so whatever nested devices a licence holds
                     // pass through as plain DeviceInfoModel or null.
-                    var model = new LicenseInfoModel
+                    return new LicenseInfoModel
                     {
                         Name = device.Name,
                         Sdn = device.SDN,
@@ -110,7 +106,6 @@ namespace SecurOs.Models
                         IsExpanded = device.IsExpanded,
                         Nested = device.NestedDeviceList.Select(Create).ToList()
                     };
-                    return model;
                 }
             };
 
